@@ -691,7 +691,7 @@ public class AILogic
 
             // Minefields are good to kill, so kill them
             if(boardEntity.type == BoardEntity.Type.CARRIER
-               && targetBoardEntity.state == BoardEntity.State.ACTIVE
+               && targetBoardEntity.state == BoardEntity.State.VISIBLE
                && targetBoardEntity.IsMinefield())
             {
               weight += 10.0f;

@@ -2,9 +2,8 @@ using System.Collections.Generic;
 using UnityEngine;
 using System;
 using UnityEngine.UI;
-using DG.Tweening;
 using UnityEngine.Networking.Match;
-using AI;
+using static AI;
 using UnityEngine.Networking;
 
 

@@ -2,7 +2,7 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using System;
-using AI;
+using static AI;
 
 /// <summary>
 /// Music plays on two sources so one can fade out while the other fades in; sfxSource plays

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.Net.Configuration;
 using UnityEngine;
 using System.Linq;
 using System;

@@ -292,7 +292,7 @@ public class BoardEntity : IJSONEncodable, IJSONEntity
 		var actionMoves = new List<TurnActionMove>();
 
 		int moveRange = 1;
-		var validPositions = Game.instance.board.GetValidAdjacentRowPositions(this, this.position, moveRange);
+		var validPositions = Game.instance.board.GetValidAdjacentRowPositions(this, this.position, moveRange, false);
 		for (int i = 0, n = validPositions.Count; i < n; i++)
 		{
 			actionMoves.Add(new TurnActionMove { endPosition = validPositions[i] });

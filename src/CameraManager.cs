@@ -59,7 +59,7 @@ public class CameraManager : MonoBehaviour {
 		// framed position.
 		mainGamePosition = mainCam.transform.localPosition;
 
-		 if ( gameState == Game.State.WAITING ) {
+		 if ( gameState == Game.State.WAITING_FOR_OPPONENT_TO_JOIN ) {
 			// Move the cam back a few units
 			mainCam.transform.Translate( -mainCam.transform.forward*16, Space.World );
 			mainCam.transform.Translate( mainCam.transform.forward*4, Space.Self );
@@ -75,7 +75,7 @@ public class CameraManager : MonoBehaviour {
 	/// that callback.
 	/// </summary>
 	void OnComplete() {
-		if ( SceneManager.instance.game.settings.type == Game.Type.PlayerVsAI ) {
+		if ( SceneManager.instance.game.settings.type == Game.Type.AI ) {
 			AILogic.TriggerDialogue( new List<Lexicon.CharacterTextType> { Lexicon.CharacterTextType.Hello, Lexicon.CharacterTextType.Intro }, true );
 		}
 	}

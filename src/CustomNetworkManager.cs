@@ -2,7 +2,6 @@ using System.Linq;
 using System;
 using UnityEngine;
 using UnityEngine.Networking;
-using DG.Tweening;
 
 /// <summary>
 /// Two-player UNET match: clients send moves to the server, which relays them to all clients, the

@@ -1,6 +1,5 @@
 using UnityEngine;
 using MiroRix.UI;
-using UnityEngine.SceneManagement;
 
 /// <summary>
 /// Loaded as a resource singleton, so its values come from the asset, not from code.

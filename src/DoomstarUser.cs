@@ -6,7 +6,7 @@ using System;
 using System.Text;
 using Steamworks;
 using BestHTTP;
-using AI;
+using static AI;
 using Json = MiroRix.Utils.WhyMiniJSON ;
 
 using MiroRix.UI;
@@ -212,7 +212,6 @@ public class DoomstarUser : IJSONEncodable, IJSONEntity
     {
         switch (character)
         {
-            case Character.OgelRater:
             case Character.Daniel:
                 {
                     return true;

@@ -38,7 +38,7 @@ public class FeedbackWindow : DoomstarWindow
         {
             Steamworks.SteamFriends.ActivateGameOverlay("Community");
         }
-        else if (ResourceSingleton<DoomstarSettings>.Instance.platformType == DoomstarSettings.PlatformType.Default)
+        else if (ResourceSingleton<DoomstarSettings>.Instance.platformType == DoomstarSettings.PlatformType.Itch)
         {
             Application.OpenURL("https://studio.example/doomstar/community");
         }

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System;
 using UnityEngine;
-using UnityEngine.Tilemaps;
 
 /// <summary>
 /// Builds and clears the board tiles, axis labels, entity renders and selection tiles for one game.

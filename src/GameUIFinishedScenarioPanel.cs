@@ -35,8 +35,8 @@ public class GameUIFinishedScenarioPanel : MonoBehaviour {
         GameUIManager.instance.player2Panel.chatBox.Display(new List<string>() {
             Lexicon.GetCharacterText(
                 game.IsPlayerVictory() 
-                    ? Lexicon.CharacterTextType.VICTORY 
-                    : Lexicon.CharacterTextType.DEFEAT,
+                    ? Lexicon.CharacterTextType.Defeat 
+                    : Lexicon.CharacterTextType.Victory,
                 scenario.gameSettings.ai.character
             )
         }, 

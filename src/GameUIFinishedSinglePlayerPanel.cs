@@ -26,8 +26,8 @@ public class GameUIFinishedSinglePlayerPanel : MonoBehaviour {
         GameUIManager.instance.player2Panel.chatBox.Display(new List<string>() {
             Lexicon.GetCharacterText(
                 game.IsPlayerVictory()
-                    ? Lexicon.CharacterTextType.VICTORY
-                    : Lexicon.CharacterTextType.DEFEAT,
+                    ? Lexicon.CharacterTextType.Defeat
+                    : Lexicon.CharacterTextType.Victory,
                 game.settings.ai.character
             )
         },

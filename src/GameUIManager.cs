@@ -422,7 +422,7 @@ public class GameUIManager : MonoBehaviour {
 						turnInfoTitleLbl.text = "Waiting for opponent";
 						turnInfoBodyLbl.text = string.Empty;
 
-						if(game.settings.type == Game.Type.AI && ResourceSingleton<DoomstarSettings>.Instance.buildType == DoomstarSettings.BuildType.DEV) {
+						if(game.settings.type == Game.Type.AI && ResourceSingleton<DoomstarSettings>.Instance.buildType == DoomstarSettings.BuildType.Development) {
 							isAiConfirmBtnActive = true;
 						}
 					} else {

@@ -492,7 +492,7 @@ public class JSONWrapper : IJSONEncodable, IJSONEntity
                     v = (T)Activator.CreateInstance(t);
                 }
                 else
-                    v = default(T) == null ? default(T) : Activator.CreateInstance<T>();
+                    v = default(T) == null ? Activator.CreateInstance<T>() : default(T);
 
                 v.PopulateFromJSON(list[i]);
                 // Entries are appended to target, which must be non-null; existing items are kept.
@@ -612,7 +612,7 @@ public class JSONWrapper : IJSONEncodable, IJSONEntity
         // Get Node
         if (Get(name, ref n))
         {
-            T target = default(T) == null ? default(T) : Activator.CreateInstance<T>();
+            T target = default(T) == null ? Activator.CreateInstance<T>() : default(T);
             target.PopulateFromJSON(n);
 
             return target;
@@ -686,7 +686,7 @@ public class JSONWrapper : IJSONEncodable, IJSONEntity
         int count = objList.Count;
         for (int i = 0; i < count; i++)
         {
-            T item = default(T) == null ? default(T) : Activator.CreateInstance<T>();
+            T item = default(T) == null ? Activator.CreateInstance<T>() : default(T);
             item.PopulateFromJSON(new JSONWrapper((IDictionary)objList[i]));
             // For reference types item is always constructed, so this check never skips one.
             if(item != null)

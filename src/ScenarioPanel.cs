@@ -1,7 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 using I2.Loc;
-using AI;
+using static AI;
 
 public class ScenarioPanel : MonoBehaviour
 {

@@ -63,7 +63,7 @@ public class SceneManager : MonoBehaviour
             case Game.Type.MULTIPLAYER:
                 players[0].Init(DoomstarUser.me, Player.Type.Human, 0, DoomstarUser.me.name);
                 //other player is open, hasnt joined yet
-                players[1].Init(null, Player.Type.Human, -1);
+                players[1].Init(null, Player.Type.Human, -1, string.Empty);
                 break;
 
             default:
@@ -127,7 +127,7 @@ public class SceneManager : MonoBehaviour
 
     private void SetupGame()
     {
-        AudioManager.instance.UpdateMainSoundtrack(game.settings.ai != null ? AudioManager.Mode.CAMPAIGN : AudioManager.Mode.SKIRMISH, game.settings.ai != null ? game.settings.ai.character : AI.Character.Admiral);
+        AudioManager.instance.UpdateMainSoundtrack(game.settings.ai != null ? AudioManager.Mode.AIGame : AudioManager.Mode.MultiplayerGame, game.settings.ai != null ? game.settings.ai.character : AI.Character.Admiral);
 
         gameRender.Init(game);
         gameUIManager.Init(game);

@@ -250,7 +250,7 @@ public class ServerManager : MonoBehaviour
         else if (retResponse.StatusCode == 200)
         {
             JSONWrapper jsonWrapper = new JSONWrapper(retResponse.DataAsText);
-            var isSuccess = jsonWrapper.GetBool("success");
+            var isSuccess = jsonWrapper.GetBool("success", false);
 
             if (isSuccess)
             {
@@ -267,7 +267,7 @@ public class ServerManager : MonoBehaviour
         }
     }
 
-    private static string baseURL = "http://game-server.example/api/";
+    private static string baseURL = System.Environment.GetEnvironmentVariable("GAME_SERVER_URL") ?? "http://game-server.example/api/";
     private static int gameId = 2;
     public static ServerManager instance
     {

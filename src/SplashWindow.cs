@@ -1,6 +1,5 @@
 using System.Collections;
 using UnityEngine;
-using SocketIO;
 using BestHTTP;
 using MiroRix.UI;
 using UnityEngine.UI;
