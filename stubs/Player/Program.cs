@@ -17,7 +17,7 @@ namespace PlayerStandIn
     {
         public static void Main(string[] args)
         {
-            StartScene();
+            StartScene(args.Contains("--steam"));
             Console.WriteLine(Windows());
             string line;
             while (!Engine.quitRequested && (line = Console.ReadLine()) != null)
@@ -30,9 +30,11 @@ namespace PlayerStandIn
             }
         }
 
-        /// <summary>Builds the main scene (the objects that the singletons and SceneManager's fields expect) and starts it.</summary>
-        public static void StartScene()
+        /// <summary>Builds the main scene (the objects that the singletons and SceneManager's fields expect) and starts it;
+        /// the Steam build is the settings asset with platformType Steam.</summary>
+        public static void StartScene(bool steam = false)
         {
+            if (steam) DoomstarSettings.Instance.platformType = DoomstarSettings.PlatformType.Steam;
             Builder.Scene(typeof(SceneManager), typeof(WindowManager), typeof(AudioManager), typeof(AssetsManager),
                 typeof(ServerManager), typeof(InputManager), typeof(Camera));
             Settle();

@@ -11,13 +11,13 @@ namespace AssemblyCSharp.Tests
 {
     static class Scene
     {
-        /// <summary>Starts the player's scene, as `dotnet run --project stubs/Player` does.</summary>
-        public static void Start(string dataPath = null)
+        /// <summary>Starts the player's scene, as `dotnet run --project stubs/Player` does (`-- --steam`: the Steam build).</summary>
+        public static void Start(string dataPath = null, bool steam = false)
         {
             Engine.Reset();
             Environment.SetEnvironmentVariable("UNITY_DATA_PATH", dataPath ?? NewDataPath());
             PlayerPrefs.Reload();
-            Program.StartScene();
+            Program.StartScene(steam);
         }
 
         public static string NewDataPath()

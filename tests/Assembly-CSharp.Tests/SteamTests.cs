@@ -1,0 +1,66 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Threading.Tasks;
+using Steamworks;
+using Xunit;
+
+namespace AssemblyCSharp.Tests
+{
+    public class SteamTests
+    {
+        [Fact]
+        public async Task SteamBuildSignsInAndKeepsTheUserInRemoteStorage()
+        {
+            var server = GameServer.Program.Start("http://127.0.0.1:0");
+            var baseUrl = typeof(ServerManager).GetField("baseURL", BindingFlags.NonPublic | BindingFlags.Static);
+            var oldUrl = baseUrl.GetValue(null);
+            baseUrl.SetValue(null, server.Urls.First() + "/api/");
+            try
+            {
+                var data = Scene.NewDataPath();
+                Scene.Start(data, steam: true);
+                Scene.Run("wait 5");
+                Assert.Equal(SteamFriends.GetPersonaName(), DoomstarUser.me.name);
+                Assert.Equal(SteamUser.GetSteamID(), DoomstarUser.me.steamId);
+                Assert.Equal(1, DoomstarUser.me.id);
+                Assert.True(File.Exists(Path.Combine(data, "steam_remote", "myDoomstarUser.dat")));
+                Scene.Run("click MainMenuWindow.multiplayerBtn");
+                Assert.Equal("[windows] MultiplayerMenuWindow", Scene.Windows());
+                Assert.DoesNotContain("logOutBtn", Scene.Run("show"));
+
+                DoomstarUser.me.CompleteScenario(0);
+                Scene.Start(data, steam: true);
+                Scene.Run("wait 5");
+                Assert.Equal(new[] { 0 }, DoomstarUser.me.completedScenarios);
+                Assert.Equal(1, DoomstarUser.me.id);
+                Scene.Start(data);
+                Scene.Run("wait 5");
+                Assert.Empty(DoomstarUser.me.completedScenarios);
+            }
+            finally
+            {
+                baseUrl.SetValue(null, oldUrl);
+                await server.StopAsync();
+            }
+        }
+
+        [Fact]
+        public void RemoteStorageBytesRoundTripTheUser()
+        {
+            var flags = BindingFlags.NonPublic | BindingFlags.Instance;
+            var user = new DoomstarUser();
+            user.PopulateFromJSON(new JSONWrapper("{\"id\":7,\"steamUId\":\"76561190000000042\",\"name\":\"Zoë ☆\",\"email\":\"\",\"completedScenarios\":[0,3]}"));
+            var bytes = (byte[])typeof(DoomstarUser).GetMethod("ConvertToBytes", flags).Invoke(user, new object[] { user.ConvertToJSON() });
+            Assert.Equal(bytes.Length - 4, BitConverter.ToInt32(bytes, 0));
+
+            var back = new DoomstarUser();
+            back.PopulateFromJSON(new JSONWrapper((string)typeof(DoomstarUser).GetMethod("PopulateFromBytes", flags).Invoke(back, new object[] { bytes })));
+            Assert.Equal(7, back.id);
+            Assert.Equal(76561190000000042UL, back.steamId.m_SteamID);
+            Assert.Equal("Zoë ☆", back.name);
+            Assert.Equal(new[] { 0, 3 }, back.completedScenarios);
+        }
+    }
+}
