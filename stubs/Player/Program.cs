@@ -122,6 +122,12 @@ namespace PlayerStandIn
                     }
                     else if (wanted(v) && ((Component)v)) yield return new KeyValuePair<string, Component>(f.Name, (Component)v);
                 }
+            foreach (var path in Builder.ViewWidgets(owner.GetType()))
+            {
+                var t = owner.transform.Find(path);
+                var w = t == null ? null : t.GetComponent<Selectable>();
+                if (w && wanted(w)) yield return new KeyValuePair<string, Component>(path.Substring(path.LastIndexOf('/') + 1), w);
+            }
         }
 
         /// <summary>Every active owner's widgets (or labels) that are active, as Owner.field.</summary>
