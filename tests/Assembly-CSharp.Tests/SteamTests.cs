@@ -20,8 +20,7 @@ namespace AssemblyCSharp.Tests
             try
             {
                 var data = Scene.NewDataPath();
-                Scene.Start(data, steam: true);
-                Scene.Run("wait 5");
+                StartOnMainMenu(data, true);
                 Assert.Equal(SteamFriends.GetPersonaName(), DoomstarUser.me.name);
                 Assert.Equal(SteamUser.GetSteamID(), DoomstarUser.me.steamId);
                 Assert.Equal(1, DoomstarUser.me.id);
@@ -31,12 +30,10 @@ namespace AssemblyCSharp.Tests
                 Assert.DoesNotContain("logOutBtn", Scene.Run("show"));
 
                 DoomstarUser.me.CompleteScenario(0);
-                Scene.Start(data, steam: true);
-                Scene.Run("wait 5");
+                StartOnMainMenu(data, true);
                 Assert.Equal(new[] { 0 }, DoomstarUser.me.completedScenarios);
                 Assert.Equal(1, DoomstarUser.me.id);
-                Scene.Start(data);
-                Scene.Run("wait 5");
+                StartOnMainMenu(data, false);
                 Assert.Empty(DoomstarUser.me.completedScenarios);
             }
             finally
@@ -44,6 +41,13 @@ namespace AssemblyCSharp.Tests
                 baseUrl.SetValue(null, oldUrl);
                 await server.StopAsync();
             }
+        }
+
+        /// <summary>A start, then frames until the splash (the sign-in's requests take real time) gives way to the main menu.</summary>
+        static void StartOnMainMenu(string data, bool steam)
+        {
+            Scene.Start(data, steam);
+            for (int i = 0; i < 20 && Scene.Windows() != "[windows] MainMenuWindow"; i++) Scene.Run("wait 1");
         }
 
         [Fact]
