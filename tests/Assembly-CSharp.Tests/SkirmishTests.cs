@@ -1,0 +1,62 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+namespace AssemblyCSharp.Tests
+{
+    public class SkirmishTests
+    {
+        static BoardEntity MyShip(BoardEntity.Type type)
+        {
+            return Game.instance.board.GetBoardEntitiesByPlayer(Player.me).First(e => e.type == type);
+        }
+
+        [Fact]
+        public void SkirmishPlacementMoveAndTheAIsAnswer()
+        {
+            Scene.Start();
+            Random.InitState(3);
+            Scene.Run("wait 5");
+            Scene.Run("click MainMenuWindow.skirmishBtn");
+            Scene.Run("click SkirmishMenuWindow.startGameBtn");
+            var game = SceneManager.instance.game;
+            Assert.Equal(Game.Mode.INTRO, game.settings.mode);
+            Assert.Contains("slots: 1 MI x2 2 NE x1 3 CS x1 4 LF x6", Scene.Run("show"));
+
+            var commandShip = MyShip(BoardEntity.Type.COMMAND_SHIP);
+            Scene.Run("slot 3");
+            Scene.Run("tile 6 3");
+            Assert.Null(commandShip.position);
+            Scene.Run("tile 6 7");
+            Assert.Equal("(6,7)", commandShip.position.ToString());
+            Assert.Contains("3 empty", Scene.Run("show"));
+            Scene.Run("tile 6 7");
+            Assert.Null(commandShip.position);
+            Scene.Run("tile 5 7");
+            Assert.Equal("(5,7)", commandShip.position.ToString());
+
+            Scene.Run("click GameUIManager.randomisePlacementBtn");
+            Assert.Equal("(5,7)", commandShip.position.ToString());
+            Scene.Run("click GameUIManager.startGameBtn");
+            Scene.Run("wait 3");
+            Assert.Equal(Game.State.IN_PROGRESS, game.state);
+            Assert.All(game.board.p2BoardEntities, e => Assert.InRange(e.position.y, 1, 2));
+            var shown = Scene.Run("show");
+            Assert.Contains("Your turn", shown);
+            Assert.Equal(19 + 1, System.Text.RegularExpressions.Regex.Matches(shown, @"\?\?").Count); // the legend has one
+
+            var ship = game.board.GetBoardEntitiesByPlayer(Player.me).First(e => !e.IsFighter() && e.GetPossibleActionMoves().Count > 0);
+            Scene.Run("tile " + ship.position.x + " " + ship.position.y);
+            var target = ship.GetPossibleActionMoves()[0].endPosition;
+            Assert.Equal(BoardTileRender.PathState.Valid, GameRender.instance.GetBoardTileRenderByPosition(target).pathState);
+            Scene.Run("tile " + target.x + " " + target.y);
+            Scene.Run("click GameUIManager.doneBtn");
+            for (int i = 0; i < 20 && !(game.IsMyTurn() && game.turnHistory.Count == 2); i++) Scene.Run("wait 1");
+
+            Assert.True(target == ship.position);
+            Assert.Equal(1, game.turnHistory[1].playerId);
+            Assert.NotEmpty(game.turnHistory[1].actions);
+            Assert.Contains("ChatBox.mainLbl: ", Scene.Run("show"));
+        }
+    }
+}
