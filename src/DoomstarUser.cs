@@ -318,6 +318,7 @@ public class DoomstarUser : IJSONEncodable, IJSONEntity
         {
             aiWins++;
             SteamUserStats.SetStat("AI_WINS", aiWins);
+            SteamUserStats.StoreStats();
         }
     }
 

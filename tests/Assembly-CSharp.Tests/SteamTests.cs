@@ -28,19 +28,52 @@ namespace AssemblyCSharp.Tests
                 Scene.Run("click MainMenuWindow.multiplayerBtn");
                 Assert.Equal("[windows] MultiplayerMenuWindow", Scene.Windows());
                 Assert.DoesNotContain("logOutBtn", Scene.Run("show"));
+                Scene.Run("click MultiplayerMenuWindow.backBtn");
 
-                DoomstarUser.me.CompleteScenario(0);
+                var stored = WinSkirmish();
+                Assert.Matches(@"Steam stats stored: .*achievements: (.*, )?COMPLETE_SKIRMISH", stored);
+                Assert.Matches(@"Steam stats stored: AI_WINS=[1-9]", stored);
+
+                DoomstarUser.me.CompleteScenario(0); // a mission won
                 StartOnMainMenu(data, true);
                 Assert.Equal(new[] { 0 }, DoomstarUser.me.completedScenarios);
                 Assert.Equal(1, DoomstarUser.me.id);
+
                 StartOnMainMenu(data, false);
                 Assert.Empty(DoomstarUser.me.completedScenarios);
+                Assert.DoesNotContain("Steam", WinSkirmish());
             }
             finally
             {
                 baseUrl.SetValue(null, oldUrl);
                 await server.StopAsync();
             }
+        }
+
+        /// <summary>A skirmish won through the game's API (the AI's command ship is destroyed before the player's
+        /// first move); what the game printed meanwhile.</summary>
+        static string WinSkirmish()
+        {
+            var output = new StringWriter();
+            var console = Console.Out;
+            Console.SetOut(output);
+            try
+            {
+                Scene.Run("click MainMenuWindow.skirmishBtn");
+                Scene.Run("click SkirmishMenuWindow.startGameBtn");
+                Scene.Run("click GameUIManager.randomisePlacementBtn");
+                Scene.Run("click GameUIManager.startGameBtn");
+                var game = SceneManager.instance.game;
+                game.board.GetBoardEntitiesByPlayer(Player.me.GetOpponent()).First(e => e.IsCommandShip()).Destroy();
+                var ship = game.board.GetBoardEntitiesByPlayer(Player.me).First(e => !e.IsFighter() && e.GetPossibleActionMoves().Count > 0);
+                var target = ship.GetPossibleActionMoves()[0].endPosition;
+                Scene.Run("tile " + ship.position.x + " " + ship.position.y);
+                Scene.Run("tile " + target.x + " " + target.y);
+                Scene.Run("click GameUIManager.doneBtn");
+                Assert.True(game.state == Game.State.FINISHED && game.IsPlayerVictory());
+            }
+            finally { Console.SetOut(console); }
+            return output.ToString();
         }
 
         /// <summary>A start, then frames until the splash (the sign-in's requests take real time) gives way to the main menu.</summary>
