@@ -1,0 +1,71 @@
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+namespace AssemblyCSharp.Tests
+{
+    public class CampaignTests
+    {
+        /// <summary>Ends the mission through the game's API: the loser's command ship is lost, then one move of ours ends the turn.</summary>
+        static string EndMission(bool won)
+        {
+            var game = SceneManager.instance.game;
+            game.board.GetBoardEntitiesByPlayer(won ? Player.me.GetOpponent() : Player.me).Find(e => e.IsCommandShip()).Destroy();
+            var mover = game.GetValidBoardEntitiesToAct(Player.me).Select(a => a.boardEntity).First(e => e.GetPossibleActionMoves().Count > 0);
+            GameUIManager.instance.OnSelectedBoardEntity(mover);
+            game.ClearCurrentTurnAction();
+            game.AddTurnActionMove(mover, mover.GetPossibleActionMoves()[0]);
+            Scene.Run("wait 0.1");
+            Scene.Run("click GameUIManager.doneBtn");
+            return Scene.Run("show");
+        }
+
+        static void StartMission()
+        {
+            Scene.Run("click SinglePlayerMenuWindow.startGameBtn");
+            Assert.Contains("ScenarioBriefWindow.titleLbl: First Contact", Scene.Run("show"));
+            Scene.Run("click ScenarioBriefWindow.startGameBtn");
+            var settings = SceneManager.instance.game.settings;
+            Assert.Equal(new[] { 6, 5, ScenarioIDs.ADMIRAL_A }, new[] { settings.boardWidth, settings.boardLength, settings.scenarioId });
+            Scene.Run("click GameUIManager.randomisePlacementBtn");
+            Scene.Run("click GameUIManager.startGameBtn");
+        }
+
+        [Fact]
+        public void LostMissionRetriesAndWonMissionIsSavedAndUnlocksTheNext()
+        {
+            var data = Scene.NewDataPath();
+            Scene.Start(data);
+            Scene.Run("wait 5");
+            Scene.Run("click MainMenuWindow.singlePlayerBtn");
+            var shown = Scene.Run("show");
+            Assert.Contains("ScenarioButton#1.mainBtn", shown);
+            Assert.Contains("scenarioBoardSizeLbl: 6x5", shown);
+            Assert.Contains("scenarioShipCountLbl: 4", shown);
+            Assert.Contains("ScenarioButton#2.mainBtn is not active", Scene.Run("click ScenarioButton#2.mainBtn"));
+            StartMission();
+
+            Assert.Contains("The Admiral defeated you!", EndMission(false));
+            Assert.Empty(DoomstarUser.me.completedScenarios);
+            Scene.Run("click GameUIFinishedScenarioPanel.tryAgainBtn");
+            Assert.Equal(Game.State.PLACEMENT, SceneManager.instance.game.state);
+            Scene.Run("click GameUIManager.randomisePlacementBtn");
+            Scene.Run("click GameUIManager.startGameBtn");
+
+            Assert.Contains("You defeated The Admiral!", EndMission(true));
+            Scene.Run("click GameUIFinishedScenarioPanel.nextScenarioBtn");
+            Assert.Equal("[windows] SinglePlayerMenuWindow", Scene.Windows());
+
+            Scene.Start(data);
+            Scene.Run("wait 5");
+            Scene.Run("click MainMenuWindow.singlePlayerBtn");
+            shown = Scene.Run("show");
+            Assert.Contains("ScenarioButton#2.mainBtn", shown);
+            Assert.Contains("scenarioTitleLbl: Fighter Screen", shown);
+            var buttons = Object.FindObjectOfType<SinglePlayerMenuWindow>().scenarioButtons;
+            Assert.Equal(new[] { true, false, false }, buttons.Take(3).Select(b => b.doneIcn.activeSelf));
+            Assert.Equal(new[] { false, true, true }, buttons.Skip(1).Select(b => b.lockedIcn.activeSelf));
+        }
+    }
+}
