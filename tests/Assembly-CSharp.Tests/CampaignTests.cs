@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -7,16 +6,15 @@ namespace AssemblyCSharp.Tests
 {
     public class CampaignTests
     {
-        /// <summary>Ends the mission through the game's API: the loser's command ship is lost, then one move of ours ends the turn.</summary>
+        /// <summary>Ends the mission: the loser's command ship is lost (the game's API), then one move of ours through the board ends the turn.</summary>
         static string EndMission(bool won)
         {
             var game = SceneManager.instance.game;
             game.board.GetBoardEntitiesByPlayer(won ? Player.me.GetOpponent() : Player.me).Find(e => e.IsCommandShip()).Destroy();
             var mover = game.GetValidBoardEntitiesToAct(Player.me).Select(a => a.boardEntity).First(e => e.GetPossibleActionMoves().Count > 0);
-            GameUIManager.instance.OnSelectedBoardEntity(mover);
-            game.ClearCurrentTurnAction();
-            game.AddTurnActionMove(mover, mover.GetPossibleActionMoves()[0]);
-            Scene.Run("wait 0.1");
+            var target = mover.GetPossibleActionMoves()[0].endPosition;
+            Scene.Run("tile " + mover.position.x + " " + mover.position.y);
+            Scene.Run("tile " + target.x + " " + target.y);
             Scene.Run("click GameUIManager.doneBtn");
             return Scene.Run("show");
         }
@@ -63,6 +61,8 @@ namespace AssemblyCSharp.Tests
             shown = Scene.Run("show");
             Assert.Contains("ScenarioButton#2.mainBtn", shown);
             Assert.Contains("scenarioTitleLbl: Fighter Screen", shown);
+            Scene.Run("click ScenarioButton#1.mainBtn");
+            Assert.Contains("scenarioTitleLbl: First Contact", Scene.Run("show"));
             var buttons = Object.FindObjectOfType<SinglePlayerMenuWindow>().scenarioButtons;
             Assert.Equal(new[] { true, false, false }, buttons.Take(3).Select(b => b.doneIcn.activeSelf));
             Assert.Equal(new[] { false, true, true }, buttons.Skip(1).Select(b => b.lockedIcn.activeSelf));
