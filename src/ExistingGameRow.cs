@@ -66,7 +66,7 @@ public class ExistingGameRow : MonoBehaviour {
         if (multiplayerGameInfo.status == MultiplayerGameInfo.Status.Open) {
             // An open match has no opponent yet, so the offline marker is hidden.
             offlineInd.SetActive(false);
-            if (multiplayerGameInfo.password == null) {
+            if (string.IsNullOrEmpty(multiplayerGameInfo.password)) {
                 opponentNameLbl.text = "[WAITING]";
             } else {
                 opponentNameLbl.text = "[WAITING]\n<size=-10>Password: " + multiplayerGameInfo.password + "</size>";

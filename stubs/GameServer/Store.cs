@@ -115,7 +115,7 @@ namespace GameServer
             lock (gate)
             {
                 User user = FindUser(userId);
-                var match = new Match { Id = matches.Count + 1, PlayerAId = user.Id, TurnId = user.Id, LastEdited = DateTime.Now };
+                var match = new Match { Id = matches.Count + 1, PlayerAId = user.Id, TurnId = -1, LastEdited = Clock() };
                 while (isPrivate && (match.Password == "" || matches.Any(m => m.Password == match.Password)))
                     match.Password = new string(Enumerable.Range(0, 6).Select(i => PasswordChars[random.Next(PasswordChars.Length)]).ToArray());
                 matches.Add(match);
@@ -145,7 +145,7 @@ namespace GameServer
                     match.PlayerBId = user.Id;
                     match.TurnId = user.Id;
                     match.Status = "Active";
-                    match.LastEdited = DateTime.Now;
+                    match.LastEdited = Clock();
                 }
                 return new JsonObject { ["data"] = ParseData(match) };
             }
@@ -179,8 +179,10 @@ namespace GameServer
                 if (match.PlayerAId != user.Id && match.PlayerBId != user.Id) throw new Fail("You are not a player of that match.");
                 if (match.Status == "Ended") throw new Fail("That match is over.");
                 match.Data = data;
-                match.TurnId = next;
-                match.LastEdited = DateTime.Now;
+                // Nobody's turn until an opponent joins: the creator's client then sees the turn
+                // come to it (its moved-match check) however late it polls.
+                if (match.PlayerBId >= 0) match.TurnId = next;
+                match.LastEdited = Clock();
                 if (winnerId != null)
                 {
                     match.Status = "Ended";
@@ -246,6 +248,13 @@ namespace GameServer
                 });
             }
             return new JsonObject { ["matches"] = array };
+        }
+
+        // ExistingGameRow compares LastEdited with its local time plus one hour: the server's clock
+        // runs an hour ahead of its players'.
+        private static DateTime Clock()
+        {
+            return DateTime.Now.AddHours(1);
         }
 
         private static string Presence(User user)

@@ -47,6 +47,7 @@ namespace PlayerStandIn
             {
                 System.Threading.Thread.Sleep(2);
                 Engine.Frame();
+                if (Engine.RequestsInFlight == 0) Engine.Run(1f); // what the answer starts: a close, a next request
             }
         }
 
