@@ -38,16 +38,20 @@ namespace PlayerStandIn
             Settle();
         }
 
-        /// <summary>Two simulated seconds of frames, then frames until no HTTP request is in flight.</summary>
+        /// <summary>
+        /// Two simulated seconds of frames, and on until no HTTP request has been in flight for one
+        /// simulated second (what an answer starts: a window's close, a next request).
+        /// </summary>
         public static void Settle()
         {
-            Engine.Run(2f);
             var deadline = DateTime.UtcNow.AddSeconds(30);
-            while (Engine.RequestsInFlight > 0 && !Engine.quitRequested && DateTime.UtcNow < deadline)
+            float time = 0, quiet = 0;
+            while ((time < 2f || quiet < 1f) && !Engine.quitRequested && DateTime.UtcNow < deadline)
             {
-                System.Threading.Thread.Sleep(2);
                 Engine.Frame();
-                if (Engine.RequestsInFlight == 0) Engine.Run(1f); // what the answer starts: a close, a next request
+                time += Engine.FrameTime;
+                quiet = Engine.RequestsInFlight > 0 ? 0 : quiet + Engine.FrameTime;
+                if (Engine.RequestsInFlight > 0) System.Threading.Thread.Sleep(2);
             }
         }
 

@@ -46,7 +46,7 @@ namespace AssemblyCSharp.Tests
                 return text.ToString();
             }
 
-            public void Register(string name)
+            public void RegisterAndLogIn(string name)
             {
                 Run("wait 5");
                 Run("click MainMenuWindow.multiplayerBtn");
@@ -54,6 +54,13 @@ namespace AssemblyCSharp.Tests
                 Run("type MultiplayerRegisterWindow.emailIpt " + name + "@example.com");
                 Run("type MultiplayerRegisterWindow.passwordIpt secret");
                 Assert.Contains("[windows] MultiplayerMenuWindow", Run("click MultiplayerRegisterWindow.registerBtn"));
+                // Logged in again, the client polls as often as the server asks (every 5 s).
+                Run("click MultiplayerMenuWindow.logOutBtn");
+                Run("click MainMenuWindow.multiplayerBtn");
+                Run("click MultiplayerRegisterWindow.loginBtn");
+                Run("type MultiplayerLoginWindow.usernameIpt " + name);
+                Run("type MultiplayerLoginWindow.passwordIpt secret");
+                Assert.Contains("[windows] MultiplayerMenuWindow", Run("click MultiplayerLoginWindow.loginBtn"));
             }
 
             public void Dispose()
@@ -67,6 +74,22 @@ namespace AssemblyCSharp.Tests
             }
         }
 
+        /// <summary>A fighter's move, then done twice: the second ends the turn (no other fighter moves).</summary>
+        static void Move(PlayerProcess player, string from, string to)
+        {
+            player.Run("tile " + from);
+            player.Run("tile " + to);
+            player.Run("click GameUIManager.doneBtn");
+            player.Run("click GameUIManager.doneBtn");
+        }
+
+        /// <summary>What `show` draws on square x,y of the board.</summary>
+        static string Square(string shown, int x, int y)
+        {
+            var row = shown.Split('\n').First(l => l.StartsWith(y.ToString().PadLeft(3) + "  "));
+            return row.Substring(4 + 3 * x, 2).Trim();
+        }
+
         [Fact]
         public async System.Threading.Tasks.Task TwoPlayersMatchThroughTheServer()
         {
@@ -77,18 +100,38 @@ namespace AssemblyCSharp.Tests
                 using (var alice = new PlayerProcess(url))
                 using (var bob = new PlayerProcess(url))
                 {
-                    alice.Register("alice");
+                    alice.RegisterAndLogIn("alice");
                     alice.Run("click MultiplayerMenuWindow.findGameBtn"); // no open match: a new one
+                    alice.Run("slot 4");
+                    alice.Run("tile 6 6"); // a light fighter, the rest at random
                     alice.Run("click GameUIManager.randomisePlacementBtn");
                     alice.Run("click GameUIManager.startGameBtn");
                     Assert.Contains("turnInfoTitleLbl: Waiting for opponent", alice.Run("show"));
+                    alice.Run("wait 6"); // her poll lists the new match
 
-                    bob.Register("bob");
+                    bob.RegisterAndLogIn("bob");
                     bob.Run("click MultiplayerMenuWindow.findGameBtn"); // joins alice's
                     Assert.Contains("GameUIPlayerPanel#1.nameLbl: alice", bob.Run("show"));
+                    bob.Run("slot 4");
+                    bob.Run("tile 3 2");
                     bob.Run("click GameUIManager.randomisePlacementBtn");
                     bob.Run("click GameUIManager.startGameBtn");
                     Assert.Contains("turnInfoTitleLbl: Your turn", bob.Run("show"));
+                    Move(bob, "3 2", "3 4");
+                    bob.Run("wait 6"); // his poll sees the turn go to alice
+
+                    // Alice, waiting in the match, polls: the match reloads and bob's move replays.
+                    Assert.Contains("--seq:MOVE", alice.Run("wait 6"));
+                    var shown = alice.Run("show");
+                    Assert.Contains("turnInfoTitleLbl: Your turn", shown);
+                    Assert.Equal("??", Square(shown, 3, 4));
+                    Move(alice, "6 6", "6 4");
+
+                    Assert.Contains("--seq:MOVE", bob.Run("wait 6"));
+                    shown = bob.Run("show");
+                    Assert.Contains("turnInfoTitleLbl: Your turn", shown);
+                    Assert.Equal("??", Square(shown, 6, 4));
+                    Assert.Equal("LF", Square(shown, 3, 4));
                 }
             }
             finally { await server.StopAsync(); }
