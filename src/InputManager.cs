@@ -157,8 +157,11 @@ public class InputManager : MonoBehaviour
         {
             var move = validMoves.Find(_move => _move.endPosition == position);
             game.AddTurnActionMove(selectedBoardEntity, move);
-            // A move next to a black hole may go on from where it ends.
-            ShowMoves(selectedBoardEntity.GetPossibleActionMoves(false, game.currentTurnAction, game.GetCurrentMoveLastSelectedPosition()));
+            // A move to an empty square next to a black hole may go on from there.
+            if (game.board.GetBoardEntitiesByPosition(position).Count == 0)
+            {
+                ShowMoves(selectedBoardEntity.GetPossibleActionMoves(false, game.currentTurnAction, game.GetCurrentMoveLastSelectedPosition()));
+            }
             return;
         }
 

@@ -18,10 +18,11 @@ namespace AssemblyCSharp.Tests
             Random.InitState(3);
             Scene.Run("wait 5");
             Scene.Run("click MainMenuWindow.skirmishBtn");
+            Scene.Run("toggle SkirmishMenuWindow.fullTgl on");
             Scene.Run("click SkirmishMenuWindow.startGameBtn");
             var game = SceneManager.instance.game;
-            Assert.Equal(Game.Mode.INTRO, game.settings.mode);
-            Assert.Contains("slots: 1 MI x2 2 NE x1 3 CS x1 4 LF x6", Scene.Run("show"));
+            Assert.Equal(Game.Mode.FULL, game.settings.mode);
+            Assert.Contains("slots: 1 MI x3 2 NE x1 3 CS x1 4 LF x10", Scene.Run("show"));
 
             var commandShip = MyShip(BoardEntity.Type.COMMAND_SHIP);
             Scene.Run("slot 3");
@@ -40,10 +41,10 @@ namespace AssemblyCSharp.Tests
             Scene.Run("click GameUIManager.startGameBtn");
             Scene.Run("wait 3");
             Assert.Equal(Game.State.IN_PROGRESS, game.state);
-            Assert.All(game.board.p2BoardEntities, e => Assert.InRange(e.position.y, 1, 2));
+            Assert.All(game.board.p2BoardEntities, e => Assert.InRange(e.position.y, 0, 2));
             var shown = Scene.Run("show");
             Assert.Contains("Your turn", shown);
-            Assert.Equal(19 + 1, System.Text.RegularExpressions.Regex.Matches(shown, @"\?\?").Count); // the legend has one
+            Assert.Equal(29 + 1, System.Text.RegularExpressions.Regex.Matches(shown, @"\?\?").Count); // the legend has one
 
             var ship = game.board.GetBoardEntitiesByPlayer(Player.me).First(e => !e.IsFighter() && e.GetPossibleActionMoves().Count > 0);
             Scene.Run("tile " + ship.position.x + " " + ship.position.y);
@@ -57,6 +58,15 @@ namespace AssemblyCSharp.Tests
             Assert.Equal(1, game.turnHistory[1].playerId);
             Assert.NotEmpty(game.turnHistory[1].actions);
             Assert.Contains("ChatBox.mainLbl: ", Scene.Run("show"));
+
+            // The next skirmish menu opens on the last mode, and the last deployment can be used again.
+            Scene.Run("click GameUIManager.menuBtn");
+            Scene.Run("click GamePausedWindow.quitGameBtn");
+            Assert.Contains("SkirmishMenuWindow.fullTgl [on]", Scene.Run("show"));
+            Scene.Run("click SkirmishMenuWindow.startGameBtn");
+            Scene.Run("click GameUIManager.useLastSelectionBtn");
+            Assert.Equal("(5,7)", MyShip(BoardEntity.Type.COMMAND_SHIP).position.ToString());
+            Assert.Empty(Game.instance.board.GetUnplacedSelectionEntities(Player.me));
         }
     }
 }
