@@ -66,23 +66,28 @@ namespace PlayerStandIn
             if (squares == null) return "";
             int width = squares.GetLength(0), length = squares.GetLength(1);
             var ships = new BoardEntityRender[width, length];
+            var contested = new bool[width, length];
             var unplaced = new List<BoardEntityRender>();
             foreach (var r in Shown<BoardEntityRender>())
             {
                 var p = r.boardEntity.position;
                 bool drawnThere = p != null && Vector3.Distance(r.transform.position, squares[p.x, p.y].transform.position) < 0.01f;
                 if (p == null) unplaced.Add(r);
-                else if (drawnThere && (ships[p.x, p.y] == null || r.boardEntity.owner == Player.me)) ships[p.x, p.y] = r;
+                else if (drawnThere)
+                {
+                    contested[p.x, p.y] |= ships[p.x, p.y] != null && ships[p.x, p.y].boardEntity.owner != r.boardEntity.owner;
+                    if (ships[p.x, p.y] == null || r.boardEntity.owner == Player.me) ships[p.x, p.y] = r;
+                }
             }
 
-            var sb = new StringBuilder("  board: UPPER yours, lower seen, ?? unseen; * deployment zone, + reachable, = move\n   ");
+            var sb = new StringBuilder("  board: UPPER yours, lower seen, ?? unseen; * deployment zone, + reachable, = move, ! fight\n   ");
             for (int x = 0; x < width; x++) sb.Append(x.ToString().PadLeft(3));
             for (int y = 0; y < length; y++)
             {
                 sb.Append('\n').Append(y.ToString().PadLeft(3));
                 for (int x = 0; x < width; x++)
                 {
-                    char mark = Mark(squares[x, y]);
+                    char mark = contested[x, y] ? '!' : Mark(squares[x, y]);
                     sb.Append(ships[x, y] != null ? mark + Code(ships[x, y]) : "  " + (mark == ' ' ? '.' : mark));
                 }
             }

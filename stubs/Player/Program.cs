@@ -185,6 +185,13 @@ namespace PlayerStandIn
             return off;
         }
 
+        /// <summary>A label in a faded-out canvas group is not seen.</summary>
+        static bool Faded(Component c)
+        {
+            var group = c.GetComponentInParent<CanvasGroup>();
+            return group != null && group.alpha == 0;
+        }
+
         static string LabelText(object o)
         {
             if (o is TMP_Text) return ((TMP_Text)o).text;
@@ -196,7 +203,7 @@ namespace PlayerStandIn
         {
             var sb = new System.Text.StringBuilder();
             foreach (var kv in Named(IsWidget)) sb.AppendLine("  " + kv.Key + Describe(kv.Value));
-            foreach (var kv in Named(o => !string.IsNullOrEmpty(LabelText(o))))
+            foreach (var kv in Named(o => !string.IsNullOrEmpty(LabelText(o)) && !Faded((Component)o)))
                 sb.AppendLine("  " + kv.Key + ": " + LabelText(kv.Value).Replace("\n", " / "));
             sb.Append(Board.Show());
             return sb.ToString();

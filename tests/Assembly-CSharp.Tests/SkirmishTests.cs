@@ -44,6 +44,7 @@ namespace AssemblyCSharp.Tests
             Assert.All(game.board.p2BoardEntities, e => Assert.InRange(e.position.y, 0, 2));
             var shown = Scene.Run("show");
             Assert.Contains("Your turn", shown);
+            Assert.Contains("ChatBox.mainLbl: Let us see what the academy taught you.", shown);
             Assert.Equal(29 + 1, System.Text.RegularExpressions.Regex.Matches(shown, @"\?\?").Count); // the legend has one
 
             var ship = game.board.GetBoardEntitiesByPlayer(Player.me).First(e => !e.IsFighter() && e.GetPossibleActionMoves().Count > 0);
@@ -57,7 +58,6 @@ namespace AssemblyCSharp.Tests
             Assert.True(target == ship.position);
             Assert.Equal(1, game.turnHistory[1].playerId);
             Assert.NotEmpty(game.turnHistory[1].actions);
-            Assert.Contains("ChatBox.mainLbl: ", Scene.Run("show"));
 
             // The next skirmish menu opens on the last mode, and the last deployment can be used again.
             Scene.Run("click GameUIManager.menuBtn");
