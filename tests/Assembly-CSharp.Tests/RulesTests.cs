@@ -180,7 +180,12 @@ namespace AssemblyCSharp.Tests
             Assert.Contains("2  .  + bh  .  .", shown);
             Scene.Run("tile 1 2");
             Assert.Equal("", Reachable());
-            Scene.Run("click GameUIManager.doneBtn");
+            // The game waits for the ship's animation of each leg.
+            game.SubmitTurnAction();
+            Engine.Run(0.7f);
+            Assert.True(GameRender.instance.GetBoardEntityRenderByEntity(carrier).isAnimating);
+            Assert.Same(carrier, At(1, 3));
+            Assert.True(TurnPasses(0));
             Assert.Same(carrier, At(1, 2));
             Assert.Equal(2, game.turnHistory[0].actions[0].subMoves.Count);
 
