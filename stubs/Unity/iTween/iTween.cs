@@ -2,12 +2,12 @@
 // As in the real one, each tween is an iTween component added to the target GameObject. It runs in
 // Update on simulated time (Time.deltaTime), so it pauses while the object is inactive and stops
 // when it is destroyed; it calls "onupdate" (ValueTo) and "oncomplete" by method name through
-// SendMessage on the target ("...target" to name another object, "oncompleteparams" as argument) and
-// ends exactly on the target value. Keys read: time (default 1s; 0 ends on the first Update), delay,
-// easetype (linear, easeInOutSine; easeOutExpo, iTween's default, when absent), looptype (loop and
-// pingPong never end; as in iTween "oncomplete" is sent at the end of each cycle), from/to (float,
-// Vector2, Vector3, Color), position (Vector3 or Transform) or x/y/z and islocal for MoveTo. Look and
-// path options (looktarget, looktime, orienttopath...) are ignored.
+// SendMessage on the target ("...target" to name another object) and ends exactly on the target
+// value. Keys read, those the scripts pass: time (default 1s; 0 ends on the first Update), easetype
+// (linear, easeInOutSine; easeOutExpo, iTween's default, when absent), looptype (loop and pingPong
+// never end; as in iTween "oncomplete" is sent at the end of each cycle), from/to (float) for
+// ValueTo, position (Vector3 or Transform) and islocal for MoveTo. Look options (looktime...) are
+// ignored.
 using System;
 using System.Collections;
 using UnityEngine;
@@ -20,16 +20,13 @@ public class iTween : MonoBehaviour
     const float DefaultTime = 1f;
     const EaseType DefaultEase = EaseType.easeOutExpo;
 
-    enum Kind { Float, Vector2, Vector3, Color }
-
     Hashtable args;
     string type;
-    float time, delay, runningTime;
+    float time, runningTime;
     EaseType easeType = DefaultEase;
     LoopType loopType = LoopType.none;
     bool isLocal, started, reverse, disposed;
-    Kind kind;
-    Vector4Value from, to;
+    Vector3 from, to;
 
     // ---- the plug-in's API ----
 
@@ -59,7 +56,7 @@ public class iTween : MonoBehaviour
         Launch(target, args);
     }
 
-    /// <summary>Moves the target to "position" (or "x", "y", "z"), in local space when "islocal" is true.</summary>
+    /// <summary>Moves the target to "position", in local space when "islocal" is true.</summary>
     public static void MoveTo(GameObject target, Hashtable args)
     {
         args = CleanArgs(args);
@@ -107,7 +104,6 @@ public class iTween : MonoBehaviour
         args = a;
         type = (string)a["type"];
         time = a.Contains("time") ? Convert.ToSingle(a["time"]) : DefaultTime;
-        delay = a.Contains("delay") ? Convert.ToSingle(a["delay"]) : 0f;
         if (a.Contains("easetype")) easeType = ParseEnum<EaseType>(a["easetype"], DefaultEase);
         if (a.Contains("looptype")) loopType = ParseEnum<LoopType>(a["looptype"], LoopType.none);
         isLocal = a.Contains("islocal") && (bool)a["islocal"];
@@ -127,35 +123,24 @@ public class iTween : MonoBehaviour
         return fallback;
     }
 
-    /// <summary>Reads the start and end values when the tween starts (after its delay).</summary>
+    /// <summary>Reads the start and end values when the tween starts (a value as x).</summary>
     bool TweenStart()
     {
         if (type == "value")
         {
             object f = args["from"], t = args["to"];
-            if (f is float && t is float) kind = Kind.Float;
-            else if (f is Vector3 && t is Vector3) kind = Kind.Vector3;
-            else if (f is Vector2 && t is Vector2) kind = Kind.Vector2;
-            else if (f is Color && t is Color) kind = Kind.Color;
-            else
+            if (!(f is float && t is float))
             {
-                Debug.LogError("iTween Error: ValueTo() 'from' and 'to' must be of one supported type (float, Vector2, Vector3, Color), not " + f.GetType().Name + " and " + t.GetType().Name + ".");
+                Debug.LogError("iTween Error: ValueTo() 'from' and 'to' must be floats, not " + f.GetType().Name + " and " + t.GetType().Name + ".");
                 return false;
             }
-            from = Vector4Value.Of(f);
-            to = Vector4Value.Of(t);
+            from = new Vector3((float)f, 0f, 0f);
+            to = new Vector3((float)t, 0f, 0f);
         }
         else
         {
-            kind = Kind.Vector3;
-            Vector3 start = isLocal ? transform.localPosition : transform.position;
-            Vector3 end = start;
-            if (args.Contains("position")) end = (Vector3)args["position"];
-            if (args.Contains("x")) end.x = Convert.ToSingle(args["x"]);
-            if (args.Contains("y")) end.y = Convert.ToSingle(args["y"]);
-            if (args.Contains("z")) end.z = Convert.ToSingle(args["z"]);
-            from = Vector4Value.Of(start);
-            to = Vector4Value.Of(end);
+            from = isLocal ? transform.localPosition : transform.position;
+            to = args.Contains("position") ? (Vector3)args["position"] : from;
         }
         started = true;
         return true;
@@ -167,19 +152,9 @@ public class iTween : MonoBehaviour
     {
         if (disposed) return;
         if (args == null) { Dispose(); return; } // a copy made by Instantiate carries no tween
-        float dt = Time.deltaTime;
-        if (!started)
-        {
-            if (delay > 0f)
-            {
-                delay -= dt;
-                if (delay > 0f) return;
-                dt = -delay; // the part of this frame past the delay
-            }
-            if (!TweenStart()) { Dispose(); return; }
-        }
+        if (!started && !TweenStart()) { Dispose(); return; }
 
-        runningTime += dt;
+        runningTime += Time.deltaTime;
         // A hair of tolerance so that a tween of n frames' length ends on the n-th frame despite
         // float sums, as a wait of the same length does.
         if (time <= 0f || runningTime >= time - 1e-5f)
@@ -201,22 +176,19 @@ public class iTween : MonoBehaviour
             if (loopType == LoopType.pingPong) reverse = !reverse;
             runningTime = 0f;
         }
-        Callback("oncomplete");
+        Callback("oncomplete", null);
     }
 
     void ApplyValue(float percentage)
     {
         float e = percentage <= 0f ? 0f : percentage >= 1f ? 1f : Ease(easeType, percentage);
-        var v = Vector4Value.Lerp(from, to, e);
-        if (percentage >= 1f) v = to;
-        else if (percentage <= 0f) v = from;
-        object value = v.As(kind);
+        var v = percentage >= 1f ? to : percentage <= 0f ? from : Vector3.LerpUnclamped(from, to, e);
         if (type == "move")
         {
-            if (isLocal) transform.localPosition = (Vector3)value; else transform.position = (Vector3)value;
-            Callback("onupdate");
+            if (isLocal) transform.localPosition = v; else transform.position = v;
+            Callback("onupdate", null);
         }
-        else Callback("onupdate", value);
+        else Callback("onupdate", v.x);
     }
 
     static float Ease(EaseType ease, float t)
@@ -228,8 +200,6 @@ public class iTween : MonoBehaviour
             default: return -0.5f * (Mathf.Cos(Mathf.PI * t) - 1f); // easeInOutSine
         }
     }
-
-    void Callback(string name) { Callback(name, args[name + "params"]); }
 
     void Callback(string name, object argument)
     {
@@ -251,36 +221,5 @@ public class iTween : MonoBehaviour
         if (disposed) return;
         disposed = true;
         Destroy(this);
-    }
-
-    /// <summary>A tweened value as four floats.</summary>
-    struct Vector4Value
-    {
-        public float x, y, z, w;
-
-        public static Vector4Value Of(object o)
-        {
-            if (o is float) return new Vector4Value { x = (float)o };
-            if (o is Vector2) { var v = (Vector2)o; return new Vector4Value { x = v.x, y = v.y }; }
-            if (o is Vector3) { var v = (Vector3)o; return new Vector4Value { x = v.x, y = v.y, z = v.z }; }
-            var c = (Color)o;
-            return new Vector4Value { x = c.r, y = c.g, z = c.b, w = c.a };
-        }
-
-        public static Vector4Value Lerp(Vector4Value a, Vector4Value b, float t)
-        {
-            return new Vector4Value { x = a.x + (b.x - a.x) * t, y = a.y + (b.y - a.y) * t, z = a.z + (b.z - a.z) * t, w = a.w + (b.w - a.w) * t };
-        }
-
-        public object As(Kind kind)
-        {
-            switch (kind)
-            {
-                case Kind.Float: return x;
-                case Kind.Vector2: return new Vector2(x, y);
-                case Kind.Vector3: return new Vector3(x, y, z);
-                default: return new Color(x, y, z, w);
-            }
-        }
     }
 }
