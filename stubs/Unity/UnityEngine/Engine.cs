@@ -187,15 +187,14 @@ namespace UnityEngine
 
         static void Stop(Coroutine co) { co.done = true; coroutines.Remove(co); }
 
-        static bool Waiting(Coroutine co, bool endOfFrame)
+        static bool Waiting(Coroutine co)
         {
             var w = co.waitingOn;
-            if (w == null) return false;
-            if (w is WaitForEndOfFrame) return !endOfFrame;
             if (w is float) return Time.time < (float)w;
             var c = w as Coroutine;
             if (c != null) return !c.done;
-            return false;
+            var custom = w as CustomYieldInstruction;
+            return custom != null && custom.keepWaiting;
         }
 
         /// <summary>Runs a coroutine until its next yield, or to its end.</summary>
@@ -221,7 +220,7 @@ namespace UnityEngine
                 if (custom != null)
                 {
                     if (!custom.keepWaiting) continue;
-                    co.waitingOn = new PollWait(custom);
+                    co.waitingOn = custom;
                     return;
                 }
                 if (y is IEnumerator) { co.stack.Push((IEnumerator)y); continue; }
@@ -230,18 +229,13 @@ namespace UnityEngine
             }
         }
 
-        class PollWait : YieldInstruction { public CustomYieldInstruction i; public PollWait(CustomYieldInstruction i) { this.i = i; } }
-
         static void RunCoroutines(bool endOfFrame)
         {
             foreach (var co in coroutines.ToList())
             {
                 if (co.done) continue;
-                var poll = co.waitingOn as PollWait;
-                if (poll != null) { if (poll.i.keepWaiting) continue; co.waitingOn = null; }
-                bool isEnd = co.waitingOn is WaitForEndOfFrame;
-                if (endOfFrame != isEnd) continue;
-                if (Waiting(co, endOfFrame)) continue;
+                if (endOfFrame != (co.waitingOn is WaitForEndOfFrame)) continue;
+                if (Waiting(co)) continue;
                 Step(co);
             }
         }
