@@ -102,7 +102,7 @@ namespace PlayerStandIn
         static float Number(string s) { return float.Parse(s, CultureInfo.InvariantCulture); }
 
         // ---- widgets, named Owner.field (Owner#n for the n-th active one) ----
-        static readonly Type[] widgetTypes = { typeof(Button), typeof(Toggle), typeof(Slider), typeof(Dropdown), typeof(InputField), typeof(TMP_InputField) };
+        static readonly Type[] widgetTypes = { typeof(Button), typeof(Toggle), typeof(Slider), typeof(Dropdown), typeof(InputField) };
         static bool IsWidget(object o) { return o is Component && widgetTypes.Any(t => t.IsInstanceOfType(o)); }
 
         static List<MonoBehaviour> Owners()
@@ -181,7 +181,6 @@ namespace PlayerStandIn
 
         static bool SetText(Component w, string text)
         {
-            if (w is TMP_InputField) return ((TMP_InputField)w).TypeText(text);
             if (w is InputField) return ((InputField)w).TypeText(text);
             throw new ArgumentException(w.GetType().Name + " takes no text");
         }
@@ -192,7 +191,6 @@ namespace PlayerStandIn
             string off = s != null && !s.interactable ? " (disabled)" : "";
             if (w is Toggle) return (((Toggle)w).isOn ? " [on]" : " [off]") + off;
             if (w is Slider) return " = " + ((Slider)w).value.ToString("0.##", CultureInfo.InvariantCulture) + off;
-            if (w is TMP_InputField) return " \"" + ((TMP_InputField)w).text + "\"" + off;
             if (w is InputField) return " \"" + ((InputField)w).text + "\"" + off;
             if (w is Dropdown) return " = " + ((Dropdown)w).value + off;
             return off;
