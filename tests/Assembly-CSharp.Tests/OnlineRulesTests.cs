@@ -95,11 +95,9 @@ namespace AssemblyCSharp.Tests
         {
             Scene.Start();
             Scene.Run("wait 5");
-            var server = GameServer.Program.Start("http://127.0.0.1:0");
+            var server = Scene.StartServer();
             try
             {
-                typeof(ServerManager).GetField("baseURL", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic)
-                    .SetValue(null, server.Urls.First() + "/api/");
                 int alice = Call(f => ServerManager.Register("a@example.com", "alice", "pw", f)).json.GetInt("user_id");
                 int bob = Call(f => ServerManager.Register("b@example.com", "bob", "pw", f)).json.GetInt("user_id");
                 var matches = new List<int>();

@@ -11,12 +11,7 @@ namespace AssemblyCSharp.Tests
         /// <summary>What the commands print to standard output (OpenURL, Analytics, Screen).</summary>
         static string Printed(params string[] commands)
         {
-            var saved = Console.Out;
-            var sw = new StringWriter();
-            Console.SetOut(sw);
-            try { foreach (var c in commands) Scene.Run(c); }
-            finally { Console.SetOut(saved); }
-            return sw.ToString();
+            return Scene.Printed(() => { foreach (var c in commands) Scene.Run(c); });
         }
 
         [Fact]

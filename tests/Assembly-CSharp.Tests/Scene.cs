@@ -1,6 +1,9 @@
 // Test helper: a fresh start of the stand-in player in this process, with its own data folder.
 using System;
 using System.IO;
+using System.Linq;
+using System.Reflection;
+using Microsoft.AspNetCore.Builder;
 using PlayerStandIn;
 using UnityEngine;
 using Xunit;
@@ -27,11 +30,29 @@ namespace AssemblyCSharp.Tests
             return dir;
         }
 
-        /// <summary>A typed command; throws when the player answers with a message.</summary>
+        /// <summary>A typed command; what the player answers (show's list, or a message when the command is refused).</summary>
         public static string Run(string command)
         {
-            var output = Program.Execute(command);
-            return output;
+            return Program.Execute(command);
+        }
+
+        /// <summary>What the game prints to standard output (OpenURL, Analytics, Screen, Steam) while it runs.</summary>
+        public static string Printed(Action run)
+        {
+            var saved = Console.Out;
+            var output = new StringWriter();
+            Console.SetOut(output);
+            try { run(); }
+            finally { Console.SetOut(saved); }
+            return output.ToString();
+        }
+
+        /// <summary>The stand-in server in this process, with ServerManager pointed at it (it reads its address once per process).</summary>
+        public static WebApplication StartServer()
+        {
+            var server = GameServer.Program.Start("http://127.0.0.1:0");
+            typeof(ServerManager).GetField("baseURL", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, server.Urls.First() + "/api/");
+            return server;
         }
 
         public static string Windows() { return Program.Windows(); }

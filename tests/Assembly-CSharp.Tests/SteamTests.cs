@@ -13,10 +13,7 @@ namespace AssemblyCSharp.Tests
         [Fact]
         public async Task SteamBuildSignsInAndKeepsTheUserInRemoteStorage()
         {
-            var server = GameServer.Program.Start("http://127.0.0.1:0");
-            var baseUrl = typeof(ServerManager).GetField("baseURL", BindingFlags.NonPublic | BindingFlags.Static);
-            var oldUrl = baseUrl.GetValue(null);
-            baseUrl.SetValue(null, server.Urls.First() + "/api/");
+            var server = Scene.StartServer();
             try
             {
                 var data = Scene.NewDataPath();
@@ -43,21 +40,14 @@ namespace AssemblyCSharp.Tests
                 Assert.Empty(DoomstarUser.me.completedScenarios);
                 Assert.DoesNotContain("Steam", WinSkirmish());
             }
-            finally
-            {
-                baseUrl.SetValue(null, oldUrl);
-                await server.StopAsync();
-            }
+            finally { await server.StopAsync(); }
         }
 
         /// <summary>A skirmish won through the game's API (the AI's command ship is destroyed before the player's
         /// first move); what the game printed meanwhile.</summary>
         static string WinSkirmish()
         {
-            var output = new StringWriter();
-            var console = Console.Out;
-            Console.SetOut(output);
-            try
+            return Scene.Printed(() =>
             {
                 Scene.Run("click MainMenuWindow.skirmishBtn");
                 Scene.Run("click SkirmishMenuWindow.startGameBtn");
@@ -71,9 +61,7 @@ namespace AssemblyCSharp.Tests
                 Scene.Run("tile " + target.x + " " + target.y);
                 Scene.Run("click GameUIManager.doneBtn");
                 Assert.True(game.state == Game.State.FINISHED && game.IsPlayerVictory());
-            }
-            finally { Console.SetOut(console); }
-            return output.ToString();
+            });
         }
 
         /// <summary>A start, then frames until the splash (the sign-in's requests take real time) gives way to the main menu.</summary>
