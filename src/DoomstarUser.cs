@@ -206,7 +206,7 @@ public class DoomstarUser : IJSONEncodable, IJSONEntity
     }
 
     /// <summary>
-    /// Avatar will normally face player 1 (left), except that Ogel/Mole Hole Rater and Daniel face right (player2)
+    /// Avatar will normally face player 1 (left), except that Daniel faces right (player2)
     /// </summary>
     public static bool GetAvatarFlip(Character character)
     {
@@ -295,12 +295,12 @@ public class DoomstarUser : IJSONEncodable, IJSONEntity
 
     public void PopulateSteamUserStats()
     {
-        SteamUserStats.GetStat("AI_PLAYED", out aiPlayed);
+        SteamUserStats.GetStat("AI_GAMES", out aiPlayed);
         SteamUserStats.GetStat("AI_WINS", out aiWins);
-        SteamUserStats.GetStat("AI_DRAWS", out aiDraws);
-        SteamUserStats.GetStat("AI_PLAYED", out aiPlayed);
-        SteamUserStats.GetStat("AI_WINS", out aiWins);
-        SteamUserStats.GetStat("AI_DRAWS", out aiDraws);
+        SteamUserStats.GetStat("AI_TIES", out aiDraws);
+        SteamUserStats.GetStat("ONLINE_GAMES", out onlinePlayed);
+        SteamUserStats.GetStat("ONLINE_WINS", out onlineWins);
+        SteamUserStats.GetStat("ONLINE_TIES", out onlineDraws);
     }
 
     public void RecordStartAIGame()

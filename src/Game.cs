@@ -119,11 +119,13 @@ public class Game : IJSONEncodable, IJSONEntity
         {
             analyticsData.Add("id", settings.scenarioId);
             Analytics.CustomEvent("Game_Start_AI", analyticsData );
+            DoomstarUser.me.RecordStartAIGame();
         }
         else
         {
             analyticsData.Add("mode", settings.mode);
             Analytics.CustomEvent("Game_Start_MP", analyticsData);
+            DoomstarUser.me.RecordStartOnlineGame();
         }
     }
 

@@ -47,6 +47,7 @@ public class InputManager : MonoBehaviour
             gameState = game != null ? game.state : Game.State.PLACEMENT;
             selectedBoardEntity = autoSelectBoardEntity = null;
             validMoves.Clear();
+            GameUIManager.instance.OnSelectedBoardEntity(null);
         }
         if (game == null)
         {

@@ -4,12 +4,14 @@
 //   STEAM_ID            64-bit Steam id (default 76561190000000001)
 //   STEAM_LAUNCH_<KEY>  launch query parameters, KEY upper-cased without leading '_' (the scripts ask for
 //                       "_sessionid": STEAM_LAUNCH_SESSIONID); unset gives ""
-// Stats and achievements are kept in memory and printed when stored; remote storage files live in
+// Stats and achievements are printed and saved to Application.persistentDataPath/steam_stats.json when
+// stored, and read back by RequestCurrentStats; remote storage files live in
 // Application.persistentDataPath/steam_remote. There are no avatars.
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Text.Json;
 
 namespace Steamworks
 {
@@ -54,9 +56,28 @@ namespace Steamworks
         private static readonly Dictionary<string, int> stats = new Dictionary<string, int>();
         private static readonly HashSet<string> achievements = new HashSet<string>();
 
-        /// <summary>Answers with UserStatsReceived_t for the local user at the next frame.</summary>
+        private static string StatsPath
+        {
+            get { return Path.Combine(UnityEngine.Application.persistentDataPath, "steam_stats.json"); }
+        }
+
+        private class StoredStats
+        {
+            public Dictionary<string, int> stats { get; set; }
+            public List<string> achievements { get; set; }
+        }
+
+        /// <summary>Reads back the last stored stats and achievements, then answers with UserStatsReceived_t for the local user at the next frame.</summary>
         public static bool RequestCurrentStats()
         {
+            stats.Clear();
+            achievements.Clear();
+            if (File.Exists(StatsPath))
+            {
+                var stored = JsonSerializer.Deserialize<StoredStats>(File.ReadAllText(StatsPath));
+                foreach (var stat in stored.stats) stats[stat.Key] = stat.Value;
+                achievements.UnionWith(stored.achievements);
+            }
             Callback<UserStatsReceived_t>.Raise(new UserStatsReceived_t
             {
                 m_eResult = EResult.k_EResultOK,
@@ -94,6 +115,7 @@ namespace Steamworks
             UnityEngine.Debug.Log("Steam stats stored: "
                 + string.Join(", ", stats.OrderBy(s => s.Key).Select(s => s.Key + "=" + s.Value))
                 + "; achievements: " + string.Join(", ", achievements.OrderBy(a => a)));
+            File.WriteAllText(StatsPath, JsonSerializer.Serialize(new StoredStats { stats = stats, achievements = achievements.ToList() }));
             return true;
         }
     }
