@@ -1,18 +1,9 @@
 namespace MiroRix.Utils
 {
     /// <summary>
-    /// JSON text to and from Hashtable/ArrayList trees, handed on to MiniJSON.
+    /// The JSON helper that DoomstarUser.cs names by its alias Json; nothing calls a member of it.
     /// </summary>
     public static class WhyMiniJSON
     {
-        public static string Serialize(object obj)
-        {
-            return MiniJSON.jsonEncode(obj);
-        }
-
-        public static object Deserialize(string json)
-        {
-            return MiniJSON.jsonDecode(json);
-        }
     }
 }
