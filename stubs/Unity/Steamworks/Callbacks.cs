@@ -59,7 +59,6 @@ namespace Steamworks
 
     public struct UserStatsReceived_t
     {
-        public ulong m_nGameID;
         public EResult m_eResult;
         public CSteamID m_steamIDUser;
     }
@@ -67,7 +66,6 @@ namespace Steamworks
     public struct AvatarImageLoaded_t
     {
         public CSteamID m_steamID;
-        public int m_iImage;
         public int m_iWide;
         public int m_iTall;
     }

@@ -9,12 +9,8 @@ namespace UnityEngine
     {
         public int width { get; protected set; }
         public int height { get; protected set; }
-        public FilterMode filterMode { get; set; }
-        public TextureWrapMode wrapMode { get; set; }
     }
 
-    public enum FilterMode { Point, Bilinear, Trilinear }
-    public enum TextureWrapMode { Repeat, Clamp }
     public enum TextureFormat { RGB24 = 3, RGBA32 = 4, ARGB32 = 5, RGB = 3, RGBA = 4 }
 
     public class Texture2D : Texture
@@ -24,14 +20,9 @@ namespace UnityEngine
         public Texture2D(int width, int height) { this.width = width; this.height = height; }
         public Texture2D(int width, int height, TextureFormat format, bool mipChain) : this(width, height) { }
         public void LoadRawTextureData(byte[] bytes) { data = bytes; }
-        public bool LoadImage(byte[] bytes) { data = bytes; return true; }
-        public void SetPixels(Color[] colors) { }
-        public void SetPixel(int x, int y, Color c) { }
-        public Color GetPixel(int x, int y) { return Color.clear; }
         public void ReadPixels(Rect source, int x, int y) { }
         public void Apply() { }
         public byte[] EncodeToPNG() { return data ?? new byte[0]; }
-        public byte[] GetRawTextureData() { return data ?? new byte[0]; }
     }
 
     public class RenderTexture : Texture
@@ -40,7 +31,6 @@ namespace UnityEngine
         public RenderTexture(int width, int height, int depth) { this.width = width; this.height = height; }
         public static RenderTexture active { get; set; }
         public bool Create() { return true; }
-        public void Release() { }
     }
 
     public class Sprite : Object
@@ -63,8 +53,6 @@ namespace UnityEngine
         public Shader shader { get; set; }
         public Color color { get; set; } = Color.white;
         public Texture mainTexture { get; set; }
-        public void SetColor(string property, Color c) { if (property == "_Color") color = c; }
-        public void SetTexture(string property, Texture t) { if (property == "_MainTex") mainTexture = t; }
         public void SetFloat(string property, float f) { }
     }
 
@@ -92,7 +80,6 @@ namespace UnityEngine
         public bool enabled { get; set; } = true;
         public Material material { get; set; }
         public Material sharedMaterial { get { return material; } set { material = value; } }
-        public Material[] materials { get; set; } = new Material[0];
     }
     public class MeshRenderer : Renderer { }
     public class SkinnedMeshRenderer : Renderer { }
@@ -100,23 +87,12 @@ namespace UnityEngine
     public class SpriteRenderer : Renderer { public Sprite sprite { get; set; } public Color color { get; set; } }
     public class MeshFilter : Component { public Mesh mesh { get; set; } }
 
-    public enum CameraClearFlags { Skybox = 1, SolidColor = 2, Depth = 3, Nothing = 4 }
-
     public class Camera : Behaviour
     {
         public static Camera main { get { return FindObjectOfType<Camera>(); } }
-        public float fieldOfView { get; set; } = 60f;
-        public float orthographicSize { get; set; } = 5f;
-        public bool orthographic { get; set; }
-        public int cullingMask { get; set; } = -1;
         public float depth { get; set; }
-        public Color backgroundColor { get; set; }
-        public CameraClearFlags clearFlags { get; set; }
-        public RenderTexture targetTexture { get; set; }
         public void Render() { }
         public Ray ScreenPointToRay(Vector3 position) { return new Ray(transform.position, transform.forward); }
-        public Vector3 WorldToScreenPoint(Vector3 position) { return position; }
-        public Vector3 ScreenToWorldPoint(Vector3 position) { return position; }
     }
 
     public class Light : Behaviour { public float intensity { get; set; } = 1f; public Color color { get; set; } }
@@ -124,7 +100,6 @@ namespace UnityEngine
     public class AudioListener : Behaviour
     {
         public static float volume { get; set; } = 1f;
-        public static bool pause { get; set; }
     }
 
     public class AudioSource : Behaviour
@@ -134,14 +109,11 @@ namespace UnityEngine
         public float volume { get { return m_Volume; } set { m_Volume = Mathf.Clamp01(value); } }
         public float pitch { get; set; } = 1f;
         public bool loop { get; set; }
-        public bool mute { get; set; }
-        public bool playOnAwake { get; set; }
         public bool isPlaying { get; private set; }
         public float time { get; set; }
         public void Play() { isPlaying = clip != null; time = 0; }
         public void Stop() { isPlaying = false; }
         public void Pause() { isPlaying = false; }
-        public void UnPause() { isPlaying = clip != null; }
         public void PlayOneShot(AudioClip clip) { }
         public void PlayOneShot(AudioClip clip, float volumeScale) { }
     }
@@ -154,16 +126,12 @@ namespace UnityEngine
         public void Stop() { isPlaying = false; }
         public void Stop(bool withChildren) { Stop(); }
         public void Clear() { }
-        public void Simulate(float t) { }
     }
 
     public class Animator : Behaviour
     {
         public float speed { get; set; } = 1f;
-        public void SetTrigger(string name) { }
-        public void SetBool(string name, bool value) { }
         public void SetFloat(string name, float value) { }
-        public void SetInteger(string name, int value) { }
         public void Play(string state) { }
     }
 
@@ -173,23 +141,13 @@ namespace UnityEngine
     public class MeshCollider : Collider { }
     public class Rigidbody : Component { public bool isKinematic { get; set; } public Vector3 velocity { get; set; } }
 
-    public enum RenderMode { ScreenSpaceOverlay, ScreenSpaceCamera, WorldSpace }
-
-    public class Canvas : Behaviour
-    {
-        public RenderMode renderMode { get; set; }
-        public Camera worldCamera { get; set; }
-        public int sortingOrder { get; set; }
-        public float scaleFactor { get; set; } = 1f;
-        public static void ForceUpdateCanvases() { }
-    }
+    public class Canvas : Behaviour { }
 
     public class CanvasGroup : Behaviour
     {
         [SerializeField] float m_Alpha = 1f;
         public float alpha { get { return m_Alpha; } set { m_Alpha = Mathf.Clamp01(value); } }
         public bool interactable { get; set; } = true;
-        public bool blocksRaycasts { get; set; } = true;
         public bool ignoreParentGroups { get; set; }
     }
 
@@ -236,6 +194,5 @@ namespace UnityEngine
         public static Object Load(string path) { return Load(path, typeof(Object)); }
         public static T Load<T>(string path) where T : Object { return (T)Load(path, typeof(T)); }
         public static T[] LoadAll<T>(string path) where T : Object { return new[] { Load<T>(path) }; }
-        public static void UnloadUnusedAssets() { }
     }
 }

@@ -34,7 +34,7 @@ namespace UnityEngine
         public static void BeginRequest() { Interlocked.Increment(ref inFlight); }
         public static void EndRequest() { Interlocked.Decrement(ref inFlight); }
 
-        class InvokeCall { public MonoBehaviour target; public string method; public float time; public float repeat; }
+        class InvokeCall { public MonoBehaviour target; public string method; public float time; }
 
         internal static void Register(GameObject go) { roots.Add(go); }
 
@@ -241,9 +241,9 @@ namespace UnityEngine
         }
 
         // ---- Invoke ----
-        internal static void Invoke(MonoBehaviour target, string method, float time, float repeat)
+        internal static void Invoke(MonoBehaviour target, string method, float time)
         {
-            invokes.Add(new InvokeCall { target = target, method = method, time = Time.time + time, repeat = repeat });
+            invokes.Add(new InvokeCall { target = target, method = method, time = Time.time + time });
         }
         internal static void CancelInvoke(MonoBehaviour target, string method)
         {
@@ -259,8 +259,8 @@ namespace UnityEngine
             foreach (var call in invokes.ToList())
             {
                 if (!invokes.Contains(call) || Time.time < call.time) continue;
-                if (call.repeat > 0) call.time += call.repeat; else invokes.Remove(call);
-                if (call.target && call.target.isActiveAndEnabled || call.repeat <= 0 && call.target)
+                invokes.Remove(call);
+                if (call.target)
                     CallMessage(call.target, call.method, null);
             }
         }

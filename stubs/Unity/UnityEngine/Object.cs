@@ -1,5 +1,4 @@
 // Stand-in for UnityEngine.Object: names, destruction (a destroyed object equals null), Instantiate.
-using System;
 using System.Collections.Generic;
 using System.Linq;
 
@@ -12,9 +11,7 @@ namespace UnityEngine
         internal bool destroyed;
 
         public string name { get; set; }
-        public HideFlags hideFlags { get; set; }
 
-        public int GetInstanceID() { return instanceId; }
         public override int GetHashCode() { return instanceId; }
         public override bool Equals(object other) { return ReferenceEquals(this, other) || (other == null && destroyed); }
         public override string ToString() { return name + " (" + GetType().Name + ")"; }
@@ -30,8 +27,6 @@ namespace UnityEngine
 
         public static void Destroy(Object obj) { Engine.Destroy(obj, 0f); }
         public static void Destroy(Object obj, float t) { Engine.Destroy(obj, t); }
-        public static void DestroyImmediate(Object obj) { Engine.DestroyNow(obj); }
-        public static void DontDestroyOnLoad(Object target) { }
 
         public static T Instantiate<T>(T original) where T : Object { return (T)Cloner.Clone(original, null); }
         public static T Instantiate<T>(T original, Transform parent) where T : Object { return (T)Cloner.Clone(original, parent); }
@@ -57,7 +52,4 @@ namespace UnityEngine
                 .OfType<T>().ToArray();
         }
     }
-
-    [Flags]
-    public enum HideFlags { None = 0, HideInHierarchy = 1, HideInInspector = 2, DontSave = 52, HideAndDontSave = 61 }
 }

@@ -20,8 +20,6 @@ namespace UnityEngine
         public static float unscaledTime { get; private set; }
         public static float unscaledDeltaTime { get; private set; }
         public static float realtimeSinceStartup { get { return unscaledTime; } }
-        public static float timeSinceLevelLoad { get { return time; } }
-        public static float fixedDeltaTime { get; set; } = 0.02f;
         public static int frameCount { get; private set; }
 
         internal static void Advance(float dt)
@@ -36,18 +34,14 @@ namespace UnityEngine
 
     public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, LinuxPlayer = 13, LinuxEditor = 16 }
     public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
-    public enum SystemLanguage { English = 10, Unknown = 43 }
 
     public static class Application
     {
         public static int targetFrameRate { get; set; }
         public static RuntimePlatform platform { get { return RuntimePlatform.LinuxPlayer; } }
         public static NetworkReachability internetReachability { get { return NetworkReachability.ReachableViaLocalAreaNetwork; } }
-        public static bool isEditor { get { return false; } }
         public static bool isPlaying { get { return true; } }
         public static string version { get { return "1.0"; } }
-        public static SystemLanguage systemLanguage { get { return SystemLanguage.English; } }
-        public static bool runInBackground { get; set; }
 
         public static string persistentDataPath
         {
@@ -76,12 +70,8 @@ namespace UnityEngine
         public static void LogWarning(object message, Object context) { LogWarning(message); }
         public static void LogError(object message) { Console.WriteLine("Error: " + message); }
         public static void LogError(object message, Object context) { LogError(message); }
-        public static void LogFormat(string format, params object[] args) { Log(string.Format(format, args)); }
-        public static void LogErrorFormat(string format, params object[] args) { LogError(string.Format(format, args)); }
         public static void LogException(Exception e) { Console.WriteLine(e.GetType().Name + ": " + e.Message + "\n" + e.StackTrace); }
         public static void Assert(bool condition, object message = null) { if (!condition) LogError("Assertion failed " + message); }
-        public static void DrawLine(Vector3 a, Vector3 b, Color c, float d = 0) { }
-        public static void DrawRay(Vector3 a, Vector3 b, Color c, float d = 0) { }
     }
 
     public static class PlayerPrefs
@@ -121,9 +111,7 @@ namespace UnityEngine
         public static int GetInt(string key, int defaultValue = 0) { return Get(key, defaultValue); }
         public static float GetFloat(string key, float defaultValue = 0f) { return Get(key, defaultValue); }
         public static string GetString(string key, string defaultValue = "") { return Get(key, defaultValue); }
-        public static bool HasKey(string key) { return Values.ContainsKey(key); }
         public static void DeleteKey(string key) { if (Values.Remove(key)) Save(); }
-        public static void DeleteAll() { Values.Clear(); Save(); }
         public static void Save()
         {
             var o = new JsonObject();
@@ -159,7 +147,6 @@ namespace UnityEngine
         public static int width { get { return current.width; } }
         public static int height { get { return current.height; } }
         public static bool fullScreen { get; set; } = true;
-        public static float dpi { get { return 96f; } }
         public static void SetResolution(int w, int h, bool full)
         {
             current = new Resolution { width = w, height = h, refreshRate = 60 };
@@ -179,8 +166,6 @@ namespace UnityEngine
         /// <summary>The object under the mouse, set by the stand-in player.</summary>
         public static GameObject pointedObject;
         public static Vector3 mousePosition { get; set; }
-        public static bool anyKeyDown { get { return pressed.Count > 0 || buttons.Count > 0; } }
-        public static bool anyKey { get { return anyKeyDown; } }
 
         public static void Press(KeyCode key) { pressed.Add(key); }
         public static void Click(GameObject target) { pointedObject = target; buttons.Add(0); }
@@ -189,10 +174,7 @@ namespace UnityEngine
         public static bool GetKey(KeyCode key) { return pressed.Contains(key); }
         public static bool GetKeyDown(KeyCode key) { return pressed.Contains(key); }
         public static bool GetKeyUp(KeyCode key) { return pressed.Contains(key); }
-        public static bool GetMouseButton(int b) { return buttons.Contains(b); }
         public static bool GetMouseButtonDown(int b) { return buttons.Contains(b); }
-        public static bool GetMouseButtonUp(int b) { return buttons.Contains(b); }
-        public static float GetAxis(string axis) { return 0f; }
     }
 
     public struct RaycastHit
@@ -224,7 +206,6 @@ namespace UnityEngine
     {
         static readonly JsonSerializerOptions options = new JsonSerializerOptions { IncludeFields = true };
         public static T FromJson<T>(string json) { return JsonSerializer.Deserialize<T>(json, options); }
-        public static string ToJson(object obj) { return JsonSerializer.Serialize(obj, obj.GetType(), options); }
     }
 
     /// <summary>A real HTTP GET, counted as in flight until it is done.</summary>
@@ -238,7 +219,6 @@ namespace UnityEngine
         public byte[] bytes { get; private set; }
         public string text { get { return bytes == null ? "" : System.Text.Encoding.UTF8.GetString(bytes); } }
         public Texture2D texture { get { return new Texture2D(2, 2) { name = url }; } }
-        public bool isDone { get { return done; } }
         public override bool keepWaiting { get { return !done; } }
 
         public WWW(string url)

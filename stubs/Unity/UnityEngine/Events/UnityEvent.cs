@@ -26,7 +26,6 @@ namespace UnityEngine.Events
             persistent = other.persistent.Select(p => new PersistentCall { target = map(p.target), method = p.method, argument = p.argument, hasArgument = p.hasArgument }).ToList();
         }
 
-        public int GetPersistentEventCount() { return persistent.Count; }
 
         protected void InvokePersistent(object dynamicArgument, bool hasDynamic)
         {

@@ -48,7 +48,6 @@ namespace UnityEngine.UI
             foreach (var s in list) m_Options.Add(new OptionData(s));
             RefreshShownValue();
         }
-        public void ClearOptions() { m_Options.Clear(); m_Value = 0; RefreshShownValue(); }
 
         /// <summary>
         /// Stand-in only: opens the list and clicks the option at the index. False when the dropdown

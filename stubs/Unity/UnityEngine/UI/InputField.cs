@@ -21,7 +21,7 @@ namespace UnityEngine.UI
         [SerializeField] string m_Text = "";
         [SerializeField] ContentType m_ContentType;
         [SerializeField] LineType m_LineType;
-        [SerializeField] int m_CharacterLimit;
+        [SerializeField] int m_CharacterLimit = 0;
         [SerializeField] SubmitEvent m_OnEndEdit = new SubmitEvent();
         [SerializeField] OnChangeEvent m_OnValueChanged = new OnChangeEvent();
         bool m_HasFocus;
@@ -30,20 +30,18 @@ namespace UnityEngine.UI
         public OnChangeEvent onValueChanged { get { return m_OnValueChanged; } set { m_OnValueChanged = value; } }
         public ContentType contentType { get { return m_ContentType; } set { m_ContentType = value; } }
         public LineType lineType { get { return m_LineType; } set { m_LineType = value; } }
-        public int characterLimit { get { return m_CharacterLimit; } set { m_CharacterLimit = Math.Max(0, value); } }
         public bool isFocused { get { return m_HasFocus; } }
 
-        public string text { get { return m_Text; } set { SetText(value, true); } }
-        public void SetTextWithoutNotify(string input) { SetText(input, false); }
+        public string text { get { return m_Text; } set { SetText(value); } }
 
-        void SetText(string value, bool sendCallback)
+        void SetText(string value)
         {
             if (m_Text == value) return;
             value = (value ?? "").Replace("\0", "");
             if (m_LineType == LineType.SingleLine) value = value.Replace("\n", "").Replace("\t", "");
             if (m_CharacterLimit > 0 && value.Length > m_CharacterLimit) value = value.Substring(0, m_CharacterLimit);
             m_Text = value;
-            if (sendCallback) m_OnValueChanged.Invoke(m_Text);
+            m_OnValueChanged.Invoke(m_Text);
         }
 
         /// <summary>

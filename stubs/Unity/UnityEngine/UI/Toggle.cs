@@ -37,7 +37,7 @@ namespace UnityEngine.UI
                 var holder = transform.parent;
                 if (string.IsNullOrEmpty(value) || holder == null) { group = null; return; }
                 ToggleGroup g = null;
-                foreach (Transform child in holder)
+                foreach (Transform child in holder.children)
                     if (g == null && child.name == value) g = child.GetComponent<ToggleGroup>();
                 if (g == null)
                 {
