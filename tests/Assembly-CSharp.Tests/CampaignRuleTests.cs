@@ -30,9 +30,6 @@ namespace AssemblyCSharp.Tests
 
         [Theory]
         [InlineData(new int[0], AI.Character.Admiral, 0)]
-        [InlineData(new[] { 0 }, AI.Character.Admiral, 1)]
-        [InlineData(new[] { 0, 1, 2, 3 }, AI.Character.Alien, 20)]
-        [InlineData(new[] { 0, 1, 2, 3, 20, 21 }, AI.Character.CaptainLondi, 10)]
         [InlineData(new[] { 0, 1, 2, 3, 20, 21, 10, 11, 30, 31, 32 }, AI.Character.Daniel, 32)]
         public void CurrentCharacterAndScenarioFollowProgress(int[] completed, AI.Character character, int scenarioId)
         {

@@ -6,19 +6,6 @@ namespace AssemblyCSharp.Tests
 {
     public class CampaignTests
     {
-        /// <summary>Ends the mission: the loser's command ship is lost (the game's API), then one move of ours through the board ends the turn.</summary>
-        static string EndMission(bool won)
-        {
-            var game = SceneManager.instance.game;
-            game.board.GetBoardEntitiesByPlayer(won ? Player.me.GetOpponent() : Player.me).Find(e => e.IsCommandShip()).Destroy();
-            var mover = game.GetValidBoardEntitiesToAct(Player.me).Select(a => a.boardEntity).First(e => e.GetPossibleActionMoves().Count > 0);
-            var target = mover.GetPossibleActionMoves()[0].endPosition;
-            Scene.Run("tile " + mover.position.x + " " + mover.position.y);
-            Scene.Run("tile " + target.x + " " + target.y);
-            Scene.Run("click GameUIManager.doneBtn");
-            return Scene.Run("show");
-        }
-
         static void StartMission()
         {
             Scene.Run("click SinglePlayerMenuWindow.startGameBtn");
@@ -44,14 +31,14 @@ namespace AssemblyCSharp.Tests
             Assert.Contains("ScenarioButton#2.mainBtn is not active", Scene.Run("click ScenarioButton#2.mainBtn"));
             StartMission();
 
-            Assert.Contains("The Admiral defeated you!", EndMission(false));
+            Assert.Contains("The Admiral defeated you!", Scene.EndGame(false));
             Assert.Empty(DoomstarUser.me.completedScenarios);
             Scene.Run("click GameUIFinishedScenarioPanel.tryAgainBtn");
             Assert.Equal(Game.State.PLACEMENT, SceneManager.instance.game.state);
             Scene.Run("click GameUIManager.randomisePlacementBtn");
             Scene.Run("click GameUIManager.startGameBtn");
 
-            Assert.Contains("You defeated The Admiral!", EndMission(true));
+            Assert.Contains("You defeated The Admiral!", Scene.EndGame(true));
             Scene.Run("click GameUIFinishedScenarioPanel.nextScenarioBtn");
             Assert.Equal("[windows] SinglePlayerMenuWindow", Scene.Windows());
 

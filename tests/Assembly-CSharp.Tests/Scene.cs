@@ -56,5 +56,19 @@ namespace AssemblyCSharp.Tests
         }
 
         public static string Windows() { return Program.Windows(); }
+
+        /// <summary>Ends the game in progress: the loser's command ship is lost (the game's API), then one move of ours
+        /// (not a fighter's) through the board ends the turn; what `show` answers after.</summary>
+        public static string EndGame(bool won)
+        {
+            var game = SceneManager.instance.game;
+            game.board.GetBoardEntitiesByPlayer(won ? Player.me.GetOpponent() : Player.me).Find(e => e.IsCommandShip()).Destroy();
+            var mover = game.GetValidBoardEntitiesToAct(Player.me).Select(a => a.boardEntity).First(e => !e.IsFighter() && e.GetPossibleActionMoves().Count > 0);
+            var target = mover.GetPossibleActionMoves()[0].endPosition;
+            Run("tile " + mover.position.x + " " + mover.position.y);
+            Run("tile " + target.x + " " + target.y);
+            Run("click GameUIManager.doneBtn");
+            return Run("show");
+        }
     }
 }

@@ -68,5 +68,46 @@ namespace AssemblyCSharp.Tests
             Assert.Equal("(5,7)", MyShip(BoardEntity.Type.COMMAND_SHIP).position.ToString());
             Assert.Empty(Game.instance.board.GetUnplacedSelectionEntities(Player.me));
         }
+
+        [Fact]
+        public void InGameWindowsListEachFleetShowAShipPauseAndRevealTheEnemyAtTheEnd()
+        {
+            Scene.Start();
+            Scene.Run("wait 5");
+            Scene.Run("click MainMenuWindow.skirmishBtn");
+            Scene.Run("click SkirmishMenuWindow.startGameBtn");
+            Scene.Run("slot 7");
+            Scene.Run("click GameUIManager.selectionShipInfoBtn");
+            var shown = Scene.Run("show");
+            Assert.Contains("BoardEntityInfoWindow.titleLbl: Battle Cruiser", shown);
+            Assert.Contains("BoardEntityInfoWindow.strengthLbl: STRENGTH: 5", shown);
+            Scene.Run("click BoardEntityInfoWindow.closeBtn");
+            Scene.Run("click GameUIManager.randomisePlacementBtn");
+            Scene.Run("click GameUIManager.startGameBtn");
+
+            // Each fleet twice: the second time, its window takes the pooled panels that the other fleet's window used.
+            foreach (var fleet in new[] { 2, 1, 2, 1 })
+            {
+                Scene.Run("click GameUIPlayerPanel#" + fleet + ".shipsBtn");
+                shown = Scene.Run("show");
+                Assert.Contains(fleet == 1 ? "headerLbl: YOUR FLEET" : "headerLbl: THE ADMIRAL'S FLEET", shown);
+                Assert.Contains("GamePlayerShipsWindow.hiddenNumberLbl: 19", shown);
+                Assert.Contains("GamePlayerShipsPanel#1.p" + fleet + "QuantityLbl: x1\n", shown);
+                Assert.DoesNotContain("p" + (3 - fleet) + "QuantityLbl", shown);
+                Scene.Run("click GamePlayerShipsWindow.closeBtn");
+            }
+
+            Scene.Run("click GameUIManager.menuBtn");
+            Assert.Equal("[windows] GamePausedWindow", Scene.Windows());
+            Scene.Run("click GamePausedWindow.closeBtn");
+            Assert.Equal("[windows] ", Scene.Windows());
+
+            shown = Scene.EndGame(true);
+            Assert.NotEqual(1, shown.Split("??").Length - 1);
+            Scene.Run("click GameUIManager.revealEnemyFleetBtn");
+            shown = Scene.Run("show");
+            Assert.Equal(1, shown.Split("??").Length - 1); // the legend's
+            Assert.Contains("GameUIManager.unrevealEnemyFleetBtn", shown);
+        }
     }
 }

@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using System.Linq;
 using System.Reflection;
 using System.Threading.Tasks;
 using Steamworks;
@@ -43,8 +42,7 @@ namespace AssemblyCSharp.Tests
             finally { await server.StopAsync(); }
         }
 
-        /// <summary>A skirmish won through the game's API (the AI's command ship is destroyed before the player's
-        /// first move); what the game printed meanwhile.</summary>
+        /// <summary>A skirmish won (Scene.EndGame); what the game printed meanwhile.</summary>
         static string WinSkirmish()
         {
             return Scene.Printed(() =>
@@ -53,13 +51,8 @@ namespace AssemblyCSharp.Tests
                 Scene.Run("click SkirmishMenuWindow.startGameBtn");
                 Scene.Run("click GameUIManager.randomisePlacementBtn");
                 Scene.Run("click GameUIManager.startGameBtn");
+                Scene.EndGame(true);
                 var game = SceneManager.instance.game;
-                game.board.GetBoardEntitiesByPlayer(Player.me.GetOpponent()).First(e => e.IsCommandShip()).Destroy();
-                var ship = game.board.GetBoardEntitiesByPlayer(Player.me).First(e => !e.IsFighter() && e.GetPossibleActionMoves().Count > 0);
-                var target = ship.GetPossibleActionMoves()[0].endPosition;
-                Scene.Run("tile " + ship.position.x + " " + ship.position.y);
-                Scene.Run("tile " + target.x + " " + target.y);
-                Scene.Run("click GameUIManager.doneBtn");
                 Assert.True(game.state == Game.State.FINISHED && game.IsPlayerVictory());
             });
         }
