@@ -28,7 +28,7 @@ namespace AssemblyCSharp.Tests
 
                 var stored = WinSkirmish();
                 Assert.Matches(@"Steam stats stored: .*achievements: (.*, )?COMPLETE_SKIRMISH", stored);
-                Assert.Matches(@"Steam stats stored: AI_WINS=[1-9]", stored);
+                Assert.Matches(@"Steam stats stored: (.*, )?AI_WINS=[1-9]", stored);
 
                 DoomstarUser.me.CompleteScenario(0); // a mission won
                 StartOnMainMenu(data, true);
