@@ -28,12 +28,13 @@ namespace AssemblyCSharp.Tests
 
                 var stored = WinSkirmish();
                 Assert.Matches(@"Steam stats stored: .*achievements: (.*, )?COMPLETE_SKIRMISH", stored);
-                Assert.Matches(@"Steam stats stored: (.*, )?AI_WINS=[1-9]", stored);
+                Assert.Contains("Steam stats stored: AI_GAMES=1, AI_WINS=1;", stored);
 
                 DoomstarUser.me.CompleteScenario(0); // a mission won
                 StartOnMainMenu(data, true);
                 Assert.Equal(new[] { 0 }, DoomstarUser.me.completedScenarios);
                 Assert.Equal(1, DoomstarUser.me.id);
+                Assert.Contains("Steam stats stored: AI_GAMES=2, AI_WINS=2;", WinSkirmish()); // read back at the start
 
                 StartOnMainMenu(data, false);
                 Assert.Empty(DoomstarUser.me.completedScenarios);
