@@ -21,7 +21,6 @@ namespace UnityEngine.UI
         [SerializeField] string m_Text = "";
         [SerializeField] ContentType m_ContentType;
         [SerializeField] LineType m_LineType;
-        [SerializeField] int m_CharacterLimit = 0;
         [SerializeField] SubmitEvent m_OnEndEdit = new SubmitEvent();
         [SerializeField] OnChangeEvent m_OnValueChanged = new OnChangeEvent();
         bool m_HasFocus;
@@ -39,7 +38,6 @@ namespace UnityEngine.UI
             if (m_Text == value) return;
             value = (value ?? "").Replace("\0", "");
             if (m_LineType == LineType.SingleLine) value = value.Replace("\n", "").Replace("\t", "");
-            if (m_CharacterLimit > 0 && value.Length > m_CharacterLimit) value = value.Substring(0, m_CharacterLimit);
             m_Text = value;
             m_OnValueChanged.Invoke(m_Text);
         }

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.UI.Slider: value kept within minValue..maxValue (whole numbers if set);
+// Stand-in for UnityEngine.UI.Slider: value kept within minValue..maxValue;
 // setting it to a new value fires onValueChanged. The stand-in player drags it with Slide(value).
 using System;
 using UnityEngine.Events;
@@ -12,7 +12,6 @@ namespace UnityEngine.UI
 
         [SerializeField] float m_MinValue = 0f;
         [SerializeField] float m_MaxValue = 1f;
-        [SerializeField] bool m_WholeNumbers = false;
         [SerializeField] float m_Value;
         [SerializeField] SliderEvent m_OnValueChanged = new SliderEvent();
         [SerializeField] UnityEvent m_OnEndDrag = new UnityEvent();
@@ -30,7 +29,7 @@ namespace UnityEngine.UI
 
         public virtual float value
         {
-            get { return m_WholeNumbers ? Mathf.Round(m_Value) : m_Value; }
+            get { return m_Value; }
             set { Set(value, true); }
         }
         public void SetValueWithoutNotify(float input) { Set(input, false); }
@@ -49,8 +48,7 @@ namespace UnityEngine.UI
 
         float ClampValue(float input)
         {
-            float v = Mathf.Clamp(input, m_MinValue, m_MaxValue);
-            return m_WholeNumbers ? Mathf.Round(v) : v;
+            return Mathf.Clamp(input, m_MinValue, m_MaxValue);
         }
 
         void Set(float input, bool sendCallback)
