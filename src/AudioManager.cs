@@ -50,7 +50,8 @@ public class AudioManager : MonoBehaviour
 		AudioListener.volume = masterVolume;
 		audioSource1.volume = musicVolume;
 		audioSource2.volume = musicVolume;
-		sfxSource.volume = sfxVolume;
+		// Effects take sfxVolume as each one-shot's scale (PlayOneShotById), so the source stays full.
+		sfxSource.volume = 1;
 
 		currentAudioSource = audioSource1;
 	}
@@ -89,6 +90,7 @@ public class AudioManager : MonoBehaviour
 		CancelInvoke();
 
 		currentAudioSource.volume = 0;
+		currentAudioSource.Stop();
 
 		switch(currentMode){
 			case AudioManager.Mode.MainMenu:

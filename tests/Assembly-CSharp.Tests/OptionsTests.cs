@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using MiroRix.UI;
 using UnityEngine;
 using Xunit;
@@ -59,6 +60,22 @@ namespace AssemblyCSharp.Tests
             Assert.Equal(before.width, Screen.currentResolution.width);
             Assert.Equal(wasFull, Screen.fullScreen);
             Assert.Equal("[windows] VisualSettingsWindow", Scene.Windows());
+        }
+
+        [Fact]
+        public void MusicSliderInAGameLeavesTheMenuTrackStopped()
+        {
+            Scene.Start();
+            Scene.Run("wait 5");
+            Scene.Run("click MainMenuWindow.skirmishBtn");
+            Scene.Run("click SkirmishMenuWindow.startGameBtn");
+            Scene.Run("click GameUIManager.menuBtn");
+            Scene.Run("click GamePausedWindow.optionsBtn");
+            Scene.Run("click OptionsWindow.audioOptionsBtn");
+            Scene.Run("slide AudioSettingsWindow.musicSld 0.7");
+            var audio = AudioManager.instance;
+            var playing = new[] { audio.audioSource1, audio.audioSource2 }.Where(s => s.isPlaying);
+            Assert.Equal(new[] { "Soundtrack_Admiral" }, playing.Select(s => s.clip.name));
         }
 
         [Fact]
