@@ -74,7 +74,7 @@ public class ResolutionVerifyWindow : DoomstarWindow
 		param = parameters as ResolutionVerifyWindowParams;
 
 		// The current state is saved before the change so Revert can restore it.
-		previousResolution = Screen.currentResolution;
+		previousResolution = new Resolution() { width = Screen.width, height = Screen.height };
 		previousIsFullScreen = Screen.fullScreen;
 		Screen.SetResolution(param.newResolution.width, param.newResolution.height, param.isFullScreen);
 		revertCo = StartCoroutine(RevertCo());

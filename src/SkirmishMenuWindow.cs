@@ -75,7 +75,7 @@ public class SkirmishMenuWindow : DoomstarWindow
                 ai = new AI()
                 {
                     character = selectedCharacter,
-                    maxPercentile = DEFAULT_ANIM_LENGTH,
+                    maxPercentile = 0.1f,
                     maxWeightDifference = 2f,
                     aggression = 0.5f,
                     setupIntelligence = AI.SetupIntelligence.EXPERT

@@ -32,8 +32,8 @@ public class VisualSettingsWindow : DoomstarWindow
 
         // Apply is enabled only when the chosen resolution or full-screen flag differs from the
         // current screen.
-        applyBtn.interactable = !(currentResolution.width == Screen.currentResolution.width &&
-                                    currentResolution.height == Screen.currentResolution.height &&
+        applyBtn.interactable = !(currentResolution.width == Screen.width &&
+                                    currentResolution.height == Screen.height &&
                                     isCurrentFullScreen == Screen.fullScreen);
         applyButtonLbl.color = (applyBtn.interactable) ? Color.white : Color.gray;
     }
