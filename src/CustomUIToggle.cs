@@ -12,9 +12,8 @@ public class CustomUIToggle : MonoBehaviour {
     public GameObject[] toggleGraphics;
 
     private void Awake() {
-        // Starts in the off look whatever the toggle's own value is, so it matches only after the
-        // first change event.
-        OnChange(false);
+        // Starts in the look of the toggle's own value; later changes arrive through the event.
+        OnChange(toggle.isOn);
     }
 
     protected void OnEnable() {

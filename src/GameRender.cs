@@ -77,6 +77,7 @@ public class GameRender : MonoBehaviour {
 	}
 
 	public void Clear() {
+		game.board.onMySelectionUpdated -= Board_onMySelectionUpdated;
 		gameObject.SetActive(false);
 
 		DestroyBoard();

@@ -79,8 +79,10 @@ public class RenderTextureShip : MonoBehaviour
                     currentShip = doomstar;
                     break;
                 case BoardEntity.Type.QUANTUM_SHIP:
+                    currentShip = unknownShip;
                     break;
                 default:
+                    currentShip = unknownShip;
                     break;
             }
         }

@@ -29,11 +29,11 @@ public class ScenarioButton : MonoBehaviour
     }
 
     /// <summary>
-    /// Selection controls only interactability here, so a selected button stays clickable and the
-    /// others do not.
+    /// Selection controls only interactability here, as on the character panels: the selected button
+    /// cannot be clicked again and the others stay clickable.
     /// </summary>
     public void UpdateSelected(bool isSelected)
     {
-        mainBtn.interactable = isSelected;
+        mainBtn.interactable = !isSelected;
     }
 }

@@ -65,13 +65,14 @@ public class ThumbnailShipCapture : MonoBehaviour
                 renders[i].UpdateTexture(player1, false);
             }
             
-            yield return null;
+            yield return new WaitForEndOfFrame();
 
             Texture2D thumbnail = new Texture2D(thumbnailSize, thumbnailSize, TextureFormat.RGB24, false);
             thumbnail.ReadPixels(new Rect(0, 0, thumbnailSize, thumbnailSize), 0, 0);
 
             var bytes = thumbnail.EncodeToPNG();
-            File.WriteAllBytes("Assets/Game/Textures/Resources/Textures/BoardEntities/Thumbnail_" + currentShip.type, bytes);
+            File.WriteAllBytes("Assets/Game/Textures/Resources/Textures/BoardEntities/Thumbnail_" + currentShip.type + ".png", bytes);
+            Destroy(thumbnail);
         }
     }
 }
