@@ -602,7 +602,7 @@ public class DoomstarUser : IJSONEncodable, IJSONEntity
                 {
                     if (m1.status == MultiplayerGameInfo.Status.Active && m2.status == MultiplayerGameInfo.Status.Active)
                     {
-                        return m1.turnId == DoomstarUser.me.id ? -1 : 1;
+                        return (m2.turnId == DoomstarUser.me.id).CompareTo(m1.turnId == DoomstarUser.me.id);
                     }
                     else
                     {

@@ -86,10 +86,13 @@ public class ServerManager : MonoBehaviour
 
     public static HTTPRequest Login(string email, string password, Action<ServerResponse> responseFunc = null)
     {
-        HTTPRequest req = new HTTPRequest(new Uri(baseURL + "login?email=" + Uri.EscapeDataString(email ?? string.Empty) + "&password=" + Uri.EscapeDataString(password ?? string.Empty) + "&v=" + ResourceSingleton<DoomstarSettings>.Instance.apiVersion), HTTPMethods.Get, (retRequest, retResponse) =>
+        HTTPRequest req = new HTTPRequest(new Uri(baseURL + "login"), HTTPMethods.Post, (retRequest, retResponse) =>
         {
             OnReturnRequest(retRequest, retResponse, responseFunc);
         });
+        req.AddField("email", email ?? string.Empty);
+        req.AddField("password", password ?? string.Empty);
+        req.AddField("v", ResourceSingleton<DoomstarSettings>.Instance.apiVersion.ToString());
 
         return req;
     }

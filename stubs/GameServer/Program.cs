@@ -40,7 +40,7 @@ namespace GameServer
             var store = new Store();
 
             Map(app, "POST", "/api/register", (a, r) => store.Register(Arg(a, "Username"), Arg(a, "Email"), Arg(a, "Password")));
-            Map(app, "GET", "/api/login", (a, r) => store.Login(Arg(a, "email"), Arg(a, "password")));
+            Map(app, "POST", "/api/login", (a, r) => store.Login(Arg(a, "email"), Arg(a, "password")));
             // POST from LoginSteam, GET with the same fields from SimpleLoginSteam.
             Map(app, "GET,POST", "/api/login_steamId", (a, r) => store.LoginSteam(Arg(a, "SteamID"), Arg(a, "Username")));
             Map(app, "GET", "/api/request_notifications/{game}", (a, r) => store.RequestNotifications(Arg(a, "user_id")));

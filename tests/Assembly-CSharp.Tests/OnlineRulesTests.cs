@@ -100,6 +100,10 @@ namespace AssemblyCSharp.Tests
             {
                 int alice = Call(f => ServerManager.Register("a@example.com", "alice", "pw", f)).json.GetInt("user_id");
                 int bob = Call(f => ServerManager.Register("b@example.com", "bob", "pw", f)).json.GetInt("user_id");
+                // The password goes in the body of a POST, not in the address.
+                HTTPRequest login = null;
+                Assert.True(Call(f => login = ServerManager.Login("alice", "pw", f)).isSuccess);
+                Assert.DoesNotContain("pw", login.Uri.ToString());
                 var matches = new List<int>();
                 for (int i = 0; i < 3; i++)
                 {
@@ -113,8 +117,9 @@ namespace AssemblyCSharp.Tests
                 Assert.True(Call(f => ServerManager.JoinGame(alice, bobs, f)).isSuccess);
                 DoomstarUser.me = User(alice, "alice");
                 var moved = new List<int>();
+                int listed = 0;
                 // Gathered over every refresh: the client's own poll may come first.
-                Action<List<MultiplayerGameInfo>, List<MultiplayerGameInfo>> listen = (all, updated) => moved.AddRange(updated.Select(m => m.id));
+                Action<List<MultiplayerGameInfo>, List<MultiplayerGameInfo>> listen = (all, updated) => { moved.AddRange(updated.Select(m => m.id)); listed = all.Count; };
                 DoomstarUser.onMultiplayerMatchesUpdated += listen;
                 try
                 {
@@ -133,6 +138,18 @@ namespace AssemblyCSharp.Tests
 
                     DoomstarUser.me.RefreshAllGames(); Program.Settle();
                     Assert.Empty(moved); // still my turn: no news
+
+                    // Many matches on my turn: the list is still handed on, sorted open, my turn, their turn.
+                    for (int i = 0; i < 17; i++)
+                    {
+                        int more = Call(f => ServerManager.CreateGame(bob, f)).json.GetInt("matchID");
+                        Call(f => ServerManager.SubmitGameMove(bob, more, "{}", bob, -2, f));
+                        Call(f => ServerManager.JoinGame(alice, more, f));
+                    }
+                    DoomstarUser.me.RefreshAllGames(); Program.Settle();
+                    var ranks = DoomstarUser.me.multiplayerGames.Select(g => (int)g.status * 2 + (g.status == MultiplayerGameInfo.Status.Active && !g.IsMyTurn() ? 1 : 0)).ToList();
+                    Assert.Equal(21, listed);
+                    Assert.Equal(ranks.OrderBy(r => r), ranks);
 
                     // An unknown user (the server was restarted): "302" logs the client out.
                     DoomstarUser.me.id = 99;
