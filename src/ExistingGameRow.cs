@@ -79,9 +79,8 @@ public class ExistingGameRow : MonoBehaviour {
         }
         opponentNameLbl.text = opponentNameLbl.text;
 
-        DateTime dateTimeNow = DateTime.Now;
-        // Shifts the local time by one hour before taking the difference from lastEdited.
-        dateTimeNow = dateTimeNow.AddHours(+1);
+        // The server gives lastEdited in UTC.
+        DateTime dateTimeNow = DateTime.UtcNow;
         lastTurnLbl.text = (dateTimeNow - multiplayerGameInfo.lastEdited).TotalSeconds.FormatTimeSingle() + " ago";
 
         oppSteamId = isPlayer ? multiplayerGameInfo.player2SteamID : multiplayerGameInfo.player1SteamID;

@@ -115,10 +115,10 @@ public class MultiplayerRegisterWindow : DoomstarWindow
 
 	void Update()
 	{
-		// Return opens the login window, not the sign-up submit.
+		// Return submits the sign-up form.
 		if (Input.GetKeyUp(KeyCode.Return))
 		{
-			DoLogin();
+			DoRegister();
 		}
 	}
 }

@@ -250,11 +250,10 @@ namespace GameServer
             return new JsonObject { ["matches"] = array };
         }
 
-        // ExistingGameRow compares LastEdited with its local time plus one hour: the server's clock
-        // runs an hour ahead of its players'.
+        // LastEdited is in UTC: ExistingGameRow compares it with the player's UTC time.
         private static DateTime Clock()
         {
-            return DateTime.Now.AddHours(1);
+            return DateTime.UtcNow;
         }
 
         private static string Presence(User user)

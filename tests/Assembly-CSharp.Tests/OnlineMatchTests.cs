@@ -23,6 +23,7 @@ namespace AssemblyCSharp.Tests
                 };
                 start.Environment["UNITY_DATA_PATH"] = Scene.NewDataPath();
                 start.Environment["GAME_SERVER_URL"] = serverUrl;
+                start.Environment["TZ"] = "Asia/Tokyo"; // the players' time zone is not the server's
                 process = Process.Start(start);
                 Read();
             }
@@ -46,14 +47,14 @@ namespace AssemblyCSharp.Tests
                 return text.ToString();
             }
 
-            public void RegisterAndLogIn(string name)
+            public void RegisterAndLogIn(string name, string submit = "click MultiplayerRegisterWindow.registerBtn")
             {
                 Run("wait 5");
                 Run("click MainMenuWindow.multiplayerBtn");
                 Run("type MultiplayerRegisterWindow.usernameIpt " + name);
                 Run("type MultiplayerRegisterWindow.emailIpt " + name + "@example.com");
                 Run("type MultiplayerRegisterWindow.passwordIpt secret");
-                Assert.Contains("[windows] MultiplayerMenuWindow", Run("click MultiplayerRegisterWindow.registerBtn"));
+                Assert.Contains("[windows] MultiplayerMenuWindow", Run(submit));
                 // Logged in again, the client polls as often as the server asks (every 5 s).
                 Run("click MultiplayerMenuWindow.logOutBtn");
                 Run("click MainMenuWindow.multiplayerBtn");
@@ -109,7 +110,7 @@ namespace AssemblyCSharp.Tests
                     Assert.Contains("turnInfoTitleLbl: Waiting for opponent", alice.Run("show"));
                     alice.Run("wait 6"); // her poll lists the new match
 
-                    bob.RegisterAndLogIn("bob");
+                    bob.RegisterAndLogIn("bob", "key Return");
                     bob.Run("click MultiplayerMenuWindow.findGameBtn"); // joins alice's
                     Assert.Contains("GameUIPlayerPanel#1.nameLbl: alice", bob.Run("show"));
                     bob.Run("slot 4");
@@ -132,6 +133,11 @@ namespace AssemblyCSharp.Tests
                     Assert.Contains("turnInfoTitleLbl: Your turn", shown);
                     Assert.Equal("??", Square(shown, 6, 4));
                     Assert.Equal("LF", Square(shown, 3, 4));
+
+                    // His games list: alice's move was moments ago.
+                    bob.Run("click GameUIManager.menuBtn");
+                    bob.Run("click GamePausedWindow.myGamesBtn");
+                    Assert.Matches(@"lastTurnLbl: \d+ (second|minute)s? ago", bob.Run("show"));
                 }
             }
             finally { await server.StopAsync(); }
