@@ -128,7 +128,7 @@ public class DoomstarUser : IJSONEncodable, IJSONEntity
 
         if (www.error == null)
         {
-            largeCachedTextures.Add((ulong)id, www.texture);
+            largeCachedTextures[(ulong)id] = www.texture;
         }
     }
 
@@ -259,7 +259,7 @@ public class DoomstarUser : IJSONEncodable, IJSONEntity
     public Texture2D GetAvatarTexture()
     {
         Texture2D tex=null;
-        if(largeCachedTextures.TryGetValue (steamId.m_SteamID, out tex))
+        if(largeCachedTextures.TryGetValue (IsSteamUser() ? steamId.m_SteamID : (ulong)id, out tex))
         {
             return tex;
         }

@@ -34,7 +34,7 @@ public class GameUIPlayerPanel : MonoBehaviour {
 	}
 
 	private void DoomstarUser_onAvatarLoaded(DoomstarUser.AvatarSize avatarSize, ulong steamUId, Texture2D texture) {
-		if(player.doomstarUser.IsSteamUser()) {
+		if(player != null && player.IsSteamUser()) {
 			if(player.doomstarUser.steamId.m_SteamID == steamUId && avatarSize == DoomstarUser.AvatarSize.MEDIUM) {
 				// Loaded steam avatar
 				mainImage.gameObject.SetActive(true);
@@ -46,7 +46,7 @@ public class GameUIPlayerPanel : MonoBehaviour {
 	}
 	
 	private void Me_onMultiplayerMatchesUpdated(List<MultiplayerGameInfo> allGames, List<MultiplayerGameInfo> updatedGames) {
-		if(game.settings.type != Game.Type.MULTIPLAYER) {
+		if(game == null || game.settings.type != Game.Type.MULTIPLAYER) {
 			return;
 		}
 

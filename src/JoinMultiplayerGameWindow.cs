@@ -8,8 +8,15 @@ public class JoinMultiplayerGameWindow : DoomstarWindow
     /// </summary>
     private ServerResponse storedServerResponse;
 
+    private bool isJoining;
+
     private void TryJoin()
     {
+        if (isJoining)
+        {
+            return;
+        }
+
         // Surrounding whitespace is trimmed, so a spaces-only entry counts as empty and raises the
         // alert without a request.
         string code = codeIpt.text.Trim();
@@ -20,6 +27,7 @@ public class JoinMultiplayerGameWindow : DoomstarWindow
             return;
         }
 
+        isJoining = true;
         BestHTTP.HTTPRequest httpRequest = ServerManager.JoinPrivateGame(DoomstarUser.me.id, code, (ServerResponse serverResponse) =>
         {
             storedServerResponse = serverResponse;
@@ -32,6 +40,7 @@ public class JoinMultiplayerGameWindow : DoomstarWindow
             httpRequest = httpRequest,
             closeFunc = new System.Action(() =>
             {
+                isJoining = false;
                 if (storedServerResponse.isSuccess)
                 {
                     SetCloseFunc(() =>
@@ -49,8 +58,7 @@ public class JoinMultiplayerGameWindow : DoomstarWindow
     }
 
 	/// <summary>
-	/// Return submits too, and fires on each key release, so it can start another request while one
-	/// is pending.
+	/// Return submits too, on each key release; a press while a request is pending does nothing.
 	/// </summary>
 	private void Update()
     {

@@ -73,7 +73,7 @@ public class MatchAlert : MonoBehaviour {
 
 	private void Refresh() {
 		if(matchInfo.status == MultiplayerGameInfo.Status.Ended) {
-			messageLbl.text = "Your turn vs " + matchInfo.GetOpponentName();
+			messageLbl.text = "Game over vs " + matchInfo.GetOpponentName();
 		} else {
 			messageLbl.text = "Your turn vs " + matchInfo.GetOpponentName();
 		}

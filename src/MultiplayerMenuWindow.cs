@@ -250,6 +250,7 @@ public class MultiplayerMenuWindow : DoomstarWindow
 		// Row objects are pooled in AssetsManager and reset here before being handed out again by
 		// index.
 		AssetsManager.instance.ResetExistingGameRows();
+		existingGameRows.Clear();
 
 		List<MultiplayerGameInfo> games4 = DoomstarUser.me.GetGames(currentExistingGamesMode);
 		// At most 100 rows are shown; the pool is read by index, so it must hold at least that

@@ -113,7 +113,7 @@ public class ServerManager : MonoBehaviour
 
     public static IEnumerator SimpleLoginSteam(string steamId, string steamUsername)
     {
-        var url = baseURL + "login_steamId?SteamID=" + steamId + "&Username=" + steamUsername + "&v=" + ResourceSingleton<DoomstarSettings>.Instance.apiVersion;
+        var url = baseURL + "login_steamId?SteamID=" + steamId + "&Username=" + Uri.EscapeDataString(steamUsername) + "&v=" + ResourceSingleton<DoomstarSettings>.Instance.apiVersion;
         Debug.Log(url);
         WWW www = new WWW(url);
         yield return www;
@@ -126,6 +126,7 @@ public class ServerManager : MonoBehaviour
         {
             Debug.Log("SimpleLoginSteam - ERROR:" + www.error);
         }
+        www.Dispose();
     }
 
     public static HTTPRequest RequestNotificationsSteam(int userId, Action<ServerResponse> responseFunc = null)
@@ -191,7 +192,7 @@ public class ServerManager : MonoBehaviour
     public static HTTPRequest JoinPrivateGame(int userId, string password, Action<ServerResponse> responseFunc)
     {
         HTTPRequest req = new HTTPRequest(
-            new Uri(baseURL + "join_match/" + gameId + "/?password=" + password + "&user_id=" + userId + "&v=" + ResourceSingleton<DoomstarSettings>.Instance.apiVersion),
+            new Uri(baseURL + "join_match/" + gameId + "/?password=" + Uri.EscapeDataString(password) + "&user_id=" + userId + "&v=" + ResourceSingleton<DoomstarSettings>.Instance.apiVersion),
             HTTPMethods.Get,
             (retRequest, retResponse) =>
             {
