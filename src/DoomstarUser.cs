@@ -698,7 +698,7 @@ public class DoomstarUser : IJSONEncodable, IJSONEntity
 
     public virtual string ConvertToJSON()
     {
-        return ConvertToJSON(true);
+        return ConvertToJSON(false);
     }
 
     private string ConvertToJSON(bool includePassword)

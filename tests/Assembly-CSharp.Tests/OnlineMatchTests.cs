@@ -111,7 +111,8 @@ namespace AssemblyCSharp.Tests
                     alice.Run("wait 6"); // her poll lists the new match
 
                     bob.RegisterAndLogIn("bob", "key Return");
-                    bob.Run("click MultiplayerMenuWindow.findGameBtn"); // joins alice's
+                    // Joins alice's: her match data, which the player prints, holds no password of hers.
+                    Assert.DoesNotContain("\"password\"", bob.Run("click MultiplayerMenuWindow.findGameBtn"));
                     Assert.Contains("GameUIPlayerPanel#1.nameLbl: alice", bob.Run("show"));
                     bob.Run("slot 4");
                     bob.Run("tile 3 2");
