@@ -128,7 +128,7 @@ public class DoomstarUser : IJSONEncodable, IJSONEntity
 
         if (www.error == null)
         {
-            largeCachedTextures.Add((ulong)id, www.texture);
+            largeCachedTextures[(ulong)id] = www.texture;
         }
     }
 
@@ -259,7 +259,7 @@ public class DoomstarUser : IJSONEncodable, IJSONEntity
     public Texture2D GetAvatarTexture()
     {
         Texture2D tex=null;
-        if(largeCachedTextures.TryGetValue (steamId.m_SteamID, out tex))
+        if(largeCachedTextures.TryGetValue (IsSteamUser() ? steamId.m_SteamID : (ulong)id, out tex))
         {
             return tex;
         }
@@ -602,7 +602,7 @@ public class DoomstarUser : IJSONEncodable, IJSONEntity
                 {
                     if (m1.status == MultiplayerGameInfo.Status.Active && m2.status == MultiplayerGameInfo.Status.Active)
                     {
-                        return m1.turnId == DoomstarUser.me.id ? -1 : 1;
+                        return (m2.turnId == DoomstarUser.me.id).CompareTo(m1.turnId == DoomstarUser.me.id);
                     }
                     else
                     {
@@ -698,7 +698,7 @@ public class DoomstarUser : IJSONEncodable, IJSONEntity
 
     public virtual string ConvertToJSON()
     {
-        return ConvertToJSON(true);
+        return ConvertToJSON(false);
     }
 
     private string ConvertToJSON(bool includePassword)

@@ -86,10 +86,13 @@ public class ServerManager : MonoBehaviour
 
     public static HTTPRequest Login(string email, string password, Action<ServerResponse> responseFunc = null)
     {
-        HTTPRequest req = new HTTPRequest(new Uri(baseURL + "login?email=" + Uri.EscapeDataString(email ?? string.Empty) + "&password=" + Uri.EscapeDataString(password ?? string.Empty) + "&v=" + ResourceSingleton<DoomstarSettings>.Instance.apiVersion), HTTPMethods.Get, (retRequest, retResponse) =>
+        HTTPRequest req = new HTTPRequest(new Uri(baseURL + "login"), HTTPMethods.Post, (retRequest, retResponse) =>
         {
             OnReturnRequest(retRequest, retResponse, responseFunc);
         });
+        req.AddField("email", email ?? string.Empty);
+        req.AddField("password", password ?? string.Empty);
+        req.AddField("v", ResourceSingleton<DoomstarSettings>.Instance.apiVersion.ToString());
 
         return req;
     }
@@ -110,7 +113,7 @@ public class ServerManager : MonoBehaviour
 
     public static IEnumerator SimpleLoginSteam(string steamId, string steamUsername)
     {
-        var url = baseURL + "login_steamId?SteamID=" + steamId + "&Username=" + steamUsername + "&v=" + ResourceSingleton<DoomstarSettings>.Instance.apiVersion;
+        var url = baseURL + "login_steamId?SteamID=" + steamId + "&Username=" + Uri.EscapeDataString(steamUsername) + "&v=" + ResourceSingleton<DoomstarSettings>.Instance.apiVersion;
         Debug.Log(url);
         WWW www = new WWW(url);
         yield return www;
@@ -123,6 +126,7 @@ public class ServerManager : MonoBehaviour
         {
             Debug.Log("SimpleLoginSteam - ERROR:" + www.error);
         }
+        www.Dispose();
     }
 
     public static HTTPRequest RequestNotificationsSteam(int userId, Action<ServerResponse> responseFunc = null)
@@ -188,7 +192,7 @@ public class ServerManager : MonoBehaviour
     public static HTTPRequest JoinPrivateGame(int userId, string password, Action<ServerResponse> responseFunc)
     {
         HTTPRequest req = new HTTPRequest(
-            new Uri(baseURL + "join_match/" + gameId + "/?password=" + password + "&user_id=" + userId + "&v=" + ResourceSingleton<DoomstarSettings>.Instance.apiVersion),
+            new Uri(baseURL + "join_match/" + gameId + "/?password=" + Uri.EscapeDataString(password) + "&user_id=" + userId + "&v=" + ResourceSingleton<DoomstarSettings>.Instance.apiVersion),
             HTTPMethods.Get,
             (retRequest, retResponse) =>
             {
