@@ -38,9 +38,9 @@ public class JSONMapper
                 foreach (object l in (fieldValue as ICollection) )
 
                 {
-                    // Each element is mapped with ToJSON, so elements are treated as objects with
-                    // marked members; a List<int> or List<string> produces empty tables.
-                    list.Add(ToJSON(l));
+                    // Strings and primitives such as int are added as they are; other elements are
+                    // mapped with ToJSON, as objects with marked members.
+                    list.Add(l is string || l.GetType().IsPrimitive ? l : ToJSON(l));
                 }
 
                 target.Add(fieldName, list);
@@ -112,10 +112,11 @@ public class JSONMapper
 
                     foreach (object o in (ArrayList)json[(pi.Name)])
                     {
-                        // Every element gets a new instance of the element type, which needs a
-                        // parameterless constructor; non-dictionary entries stay as that default
-                        // instance.
-                        object child = Activator.CreateInstance(pi.PropertyType.GetGenericArguments()[0]);
+                        // A string or number entry is converted to the element type; every other
+                        // element gets a new instance of the element type, which needs a
+                        // parameterless constructor, and non-dictionary entries stay as that
+                        // default instance.
+                        object child = o is IConvertible ? Convert.ChangeType(o, pi.PropertyType.GetGenericArguments()[0]) : Activator.CreateInstance(pi.PropertyType.GetGenericArguments()[0]);
                         if (o is IDictionary)
                             FromJSON((IDictionary)o, child);
                         list.Add(child);
@@ -180,7 +181,7 @@ public class JSONMapper
                     IList list = Activator.CreateInstance(fi.FieldType) as IList;
                     foreach (object o in (ArrayList)json[(fi.Name)])
                     {
-                        object child = Activator.CreateInstance(fi.FieldType.GetGenericArguments()[0]);
+                        object child = o is IConvertible ? Convert.ChangeType(o, fi.FieldType.GetGenericArguments()[0]) : Activator.CreateInstance(fi.FieldType.GetGenericArguments()[0]);
                         if (o is IDictionary)
                             FromJSON((IDictionary)o, child);
                         list.Add(child);
@@ -218,13 +219,12 @@ public class JSONMapper
 
     public static T FromJSON<T>(IDictionary json) where T : new()
     {
-		T item =  default(T);
+		object item =  default(T);
 		// default(T) is null only for reference types, so those get a new instance; value types
-		// keep default(T), which is then boxed, so FromJSON fills a copy and the returned value
-		// stays default.
+		// keep default(T), boxed once, so FromJSON fills the box that is returned.
 		item = (item != null)? default(T) : Activator.CreateInstance<T>();
         FromJSON(json, item);
-        return item;
+        return (T)item;
     }
     
      

@@ -136,9 +136,8 @@ public class JSONWrapper : IJSONEncodable, IJSONEntity
     public void PutEnumList<U>(string name, List<U> target)
     {
         ArrayList list = new ArrayList();
-        // Each element's ToString is decoded as JSON, so a bare enum name such as Red is not valid
-        // JSON.
-        target.ForEach(obj => { list.Add(MiniJSON.jsonDecode(obj.ToString())); });
+        // Each element is stored as its name, as GetEnumList reads it back.
+        target.ForEach(obj => { list.Add(obj.ToString()); });
 
         if (data.Contains(name))
             data[name] = list;
