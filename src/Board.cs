@@ -157,7 +157,7 @@ public class Board : IJSONEncodable, IJSONEntity {
 				} while (!PlaceBoardEntityAtPosition(boardEntity, selectionPositions[randomIndex], true) && cnt < 100);
 
 				// After a failed placement, the remaining unplaced entities are left unplaced.
-				if (cnt >= 100) {
+				if (boardEntity.position == null) {
 					Debug.LogError("CAN'T PLACE [" + boardEntity + "] :(");
 					break;
 				}
@@ -682,6 +682,7 @@ public class Board : IJSONEncodable, IJSONEntity {
 
 		wrapper.Put("width", width);
 		wrapper.Put("length", length);
+		wrapper.Put("tiles", tiles);
 		wrapper.Put("neutralEntities", neutralBoardEntities);
 		wrapper.Put("p1Entities", p1BoardEntities);
 		wrapper.Put("p2Entities", p2BoardEntities);

@@ -183,6 +183,7 @@ namespace AssemblyCSharp.Tests
             var copy = new Game();
             copy.PopulateFromJSON(new JSONWrapper(json));
             Assert.True(JsonNode.DeepEquals(JsonNode.Parse(json), JsonNode.Parse(copy.ConvertToJSON())));
+            Assert.Equal("(2,3)", copy.board.GetBoardTile(new BoardPosition(2, 3)).position.ToString());
             copy.Destroy();
         }
 
