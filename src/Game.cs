@@ -1073,6 +1073,7 @@ public class Game : IJSONEncodable, IJSONEntity
             var prevTurnPlayerId = currentTurnPlayerId ;
             var prevCurrentTurn = currentTurn != null ? currentTurn.Clone() : null;
             var prevCurrentTurnAction = currentTurnAction ;
+            var prevTurnHistoryCount = turnHistory.Count ;
 
             // Runs the action without animation so ConvertToJSON below serialises the post-action
             // state. It is started before the request is built, and the synchronous part of the
@@ -1084,35 +1085,41 @@ public class Game : IJSONEncodable, IJSONEntity
             isProcessingTurnAction = true ;
 
             // Multiplayer submit: the action is first applied locally without animation so the
-            // uploaded state already contains it, then on server success the board, turn player,
-            // current turn and action are restored from the snapshots taken above and the action
-            // is replayed with animation. Changing what is snapshotted before this call breaks
-            // that rollback.
+            // uploaded state already contains it, then on the server's answer the board, turn
+            // player, current turn, action and turn history are restored from the snapshots taken
+            // above; on success the action is replayed with animation, on failure the state is
+            // restored too and the turn goes on. Changing what is snapshotted before this call
+            // breaks that rollback.
             HTTPRequest request = ServerManager.SubmitGameMove (
                 DoomstarUser.me.id , multiplayerMatchId , ConvertToJSON() , GetCurrentTurnPlayer().doomstarUser.id, 
-                state == State.FINISHED ? GetPlayerById(winningPlayerId).doomstarUser.id : -2,
+                state == State.FINISHED ? (winningPlayerId < 0 ? -1 : GetPlayerById(winningPlayerId).doomstarUser.id) : -2,
                 (serverResponse) => {
+                    // Restores the pre-submit board so the animated replay in
+                    // FinaliseSubmitTurnAction starts from the same positions the unanimated
+                    // pass started from (without this the action would be applied twice), and
+                    // so a rejected submit leaves the game as it was before the action.
+                    board.ImportBoard(new JSONWrapper(prevBoardJSON)) ;
+                    currentTurnPlayerId = prevTurnPlayerId ;
+                    currentTurn = prevCurrentTurn ;
+                    currentTurnAction = prevCurrentTurnAction ;
+
+                    // The unanimated pass may have completed the turn and appended to
+                    // turnHistory; drop that entry so the replay's CompleteTurn does not add a
+                    // duplicate.
+                    if (turnHistory.Count > prevTurnHistoryCount)
+                        turnHistory.RemoveAt(turnHistory.Count - 1) ;
+
                     if (serverResponse.isSuccess)
                     {
-                        // Restores the pre-submit board so the animated replay in
-                        // FinaliseSubmitTurnAction starts from the same positions the unanimated
-                        // pass started from; without this the action would be applied twice.
-                        board.ImportBoard(new JSONWrapper(prevBoardJSON)) ;
-                        currentTurnPlayerId = prevTurnPlayerId ;
-                        currentTurn = prevCurrentTurn ;
-                        currentTurnAction = prevCurrentTurnAction ;
-
-                        // The unanimated pass may have completed the turn and appended to
-                        // turnHistory; drop that entry so the replay's CompleteTurn does not add a
-                        // duplicate.
-                        if (turnHistory.Count > 0)
-                            turnHistory.RemoveAt(turnHistory.Count - 1) ;
-                        
                         if (prevState != State.IN_PROGRESS){
                             GameRender.instance.UpdateAllEntities () ;
                         }
                         FinaliseSubmitTurnAction ();
                     }else{
+                        UpdateState(prevState) ;
+                        ClearValidBoardEntitiesToActCache () ;
+                        isProcessingTurnAction = false ;
+                        GameRender.instance.UpdateAllEntities () ;
                         WindowManager.instance.OpenWindowOverlay<AlertWindow>(new AlertWindowParams(){
                             title = "GAME TURN ERROR" ,
                             message = serverResponse.message ,

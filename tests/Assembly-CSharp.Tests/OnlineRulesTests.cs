@@ -187,6 +187,63 @@ namespace AssemblyCSharp.Tests
             copy.Destroy();
         }
 
+        [Fact]
+        public async System.Threading.Tasks.Task ARefusedTurnIsTakenBackAndADrawEndsTheMatch()
+        {
+            Scene.Start();
+            Scene.Run("wait 5");
+            var server = Scene.StartServer();
+            try
+            {
+                int aliceId = Call(f => ServerManager.Register("a@example.com", "alice", "pw", f)).json.GetInt("user_id");
+                int bobId = Call(f => ServerManager.Register("b@example.com", "bob", "pw", f)).json.GetInt("user_id");
+                int match = Call(f => ServerManager.CreateGame(aliceId, f)).json.GetInt("matchID");
+                Call(f => ServerManager.JoinGame(bobId, match, f));
+                DoomstarUser.me = User(aliceId, "alice");
+                var game = new Game();
+                var players = new List<Player> { new Player(), new Player() };
+                players[0].Init(DoomstarUser.me, Player.Type.Human, 0, "alice");
+                players[1].Init(User(bobId, "bob"), Player.Type.Human, 1, "bob");
+                var settings = new GameSettings
+                {
+                    type = Game.Type.MULTIPLAYER, mode = Game.Mode.CUSTOM, boardWidth = 2, boardLength = 2,
+                    p1StartingEntities = { new BoardEntity(BoardEntity.Type.COMMAND_SHIP, new BoardPosition(0, 1)), new BoardEntity(BoardEntity.Type.LIGHT_FIGHTER, new BoardPosition(1, 1)) },
+                    p2StartingEntities = { new BoardEntity(BoardEntity.Type.COMMAND_SHIP, new BoardPosition(0, 0)), new BoardEntity(BoardEntity.Type.LIGHT_FIGHTER, new BoardPosition(1, 0)) },
+                };
+                game.Init(settings, players);
+                game.OnCreate();
+                game.PostInit();
+                SceneManager.instance.gameRender.Init(game);
+                game.StartGame();
+                var commandShip = game.board.GetEntityById(0, 0);
+                Action attack = () =>
+                {
+                    game.ClearCurrentTurnAction(); // as a selection does
+                    game.AddTurnActionMove(commandShip, new TurnActionMove { endPosition = new BoardPosition(0, 0) });
+                    game.SubmitTurnAction();
+                    Program.Settle();
+                };
+
+                // Not the server's match: the move is refused and taken back.
+                game.multiplayerMatchId = match + 1;
+                attack();
+                Assert.Equal("(0,1)", commandShip.position.ToString());
+                Assert.True(commandShip.IsAlive());
+                Assert.Equal(0, game.currentTurnPlayerId);
+                Assert.Equal(Game.State.IN_PROGRESS, game.state);
+                Assert.False(game.isProcessingTurnAction);
+                Assert.Empty(game.turnHistory);
+
+                // The command ships destroy each other: a draw, and the match is over.
+                game.multiplayerMatchId = match;
+                attack();
+                Assert.Equal(Game.FinishState.DRAWN, game.finishState);
+                Assert.Equal("That match is over.", Call(f => ServerManager.SubmitGameMove(aliceId, match, "{}", aliceId, -2, f)).message);
+                game.Destroy();
+            }
+            finally { await server.StopAsync(); }
+        }
+
         /// <summary>Each ship's square and state (what a board import takes over, Board.ImportBoard).</summary>
         static string Fleets(JsonNode board)
         {
