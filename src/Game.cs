@@ -458,6 +458,7 @@ public class Game : IJSONEncodable, IJSONEntity
 		{
 			// players[1] wins, which in AI games means the AI opponent.
 			this.winningPlayerId = players[1].id;
+            this.finishState = FinishState.COMPLETE;
             UpdateState(State.FINISHED);
 
             if (settings.type == Type.AI)
@@ -496,6 +497,7 @@ public class Game : IJSONEncodable, IJSONEntity
 		if (command_ships_2.Count == 0 || attackers_2.Count == 0)
 		{
 			this.winningPlayerId = players[0].id;
+            this.finishState = FinishState.COMPLETE;
             UpdateState(State.FINISHED);
 
 			if (settings.type == Type.AI)
@@ -1034,7 +1036,7 @@ public class Game : IJSONEncodable, IJSONEntity
 
         if (activatedSearcherBoardEntity != null)
         {
-            // The reveal stores the target by id in boardEntity2UId; ProcessTurnAction looks it up
+            // The reveal stores the target's UId in boardEntity2UId; ProcessTurnAction looks it up
             // with GetEntityByUId.
             if (currentTurn == null || currentTurn.actions.Count == 0)
             {
@@ -1042,7 +1044,7 @@ public class Game : IJSONEncodable, IJSONEntity
                 {
                     type = TurnAction.Type.REVEAL_ENTITY,
                     boardEntityId = activatedSearcherBoardEntity.id,
-                    boardEntity2UId = targetBoardEntity.id
+                    boardEntity2UId = targetBoardEntity.GetUId()
                 };
                 SubmitTurnAction();
             }
@@ -1244,7 +1246,7 @@ public class Game : IJSONEncodable, IJSONEntity
     {
         ClearValidBoardEntitiesToActCache();
 
-        var fightingMoveTurnActions = currentTurn.actions.FindAll(_action => _action.type == TurnAction.Type.MOVE);
+        var fightingMoveTurnActions = currentTurn != null ? currentTurn.actions.FindAll(_action => _action.type == TurnAction.Type.MOVE) : new List<TurnAction>();
         // Two or more MOVE actions in one turn can only come from fighters, so each mover is
         // marked as a known fighter.
         if (fightingMoveTurnActions.Count > 1)
@@ -1651,6 +1653,7 @@ public class Game : IJSONEncodable, IJSONEntity
                 var targetBoardEntity = board.GetEntityByUId(turnAction.boardEntity2UId);
                 if (targetBoardEntity != null)
                 {
+                    targetBoardEntity.Reveal();
                     GameRender.instance.GetBoardEntityRenderByEntity(targetBoardEntity).UpdateVisibility();
                 }
                 else
@@ -1689,7 +1692,7 @@ public class Game : IJSONEncodable, IJSONEntity
                 if (attackingEntity.type == BoardEntity.Type.CARRIER)
                 {
                     DestroyEntity(defenceEntity, attackingEntity);
-                    ProcessAIConflictDialogue(attackEntities[0]);
+                    ProcessAIConflictDialogue(defenceEntity);
                     attackingEntity.SetPosition(position);
                 }else {
                     attackingEntity.Destroy();

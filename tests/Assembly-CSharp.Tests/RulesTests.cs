@@ -296,6 +296,36 @@ namespace AssemblyCSharp.Tests
         }
 
         [Fact]
+        public void ASearcherRevealsAnEnemyBesideItBeforeTheFirstMove()
+        {
+            StartGame(
+                "cs . lf",
+                "dr . .",
+                "SE . CS");
+            Scene.Run("tile 0 1");
+            Scene.Run("click GameUIManager.revealBtn");
+            Assert.Equal(BoardEntity.State.VISIBLE, At(0, 1).state);
+            Assert.Contains("1 dr", Scene.Run("show"));
+            Assert.Equal(0, game.currentTurnPlayerId);
+        }
+
+        [Fact]
+        public void AnAIWithNoMoveLeftPassesTheTurn()
+        {
+            StartGame(
+                "cs mi .",
+                "mi . .",
+                ". . .",
+                ". LF CS");
+            Turn(2, 3, 2, 2);
+            Assert.Equal(1, game.currentTurnPlayerId);
+            Scene.Run("wait 1"); // the AI has looked for a move
+            Scene.Run("click GameUIManager.aiConfirmBtn");
+            Assert.Equal(0, game.currentTurnPlayerId);
+            Assert.Equal(Game.State.IN_PROGRESS, game.state);
+        }
+
+        [Fact]
         public void TheGameEndsWhenACommandShipOrTheLastOtherShipFalls()
         {
             StartGame(
@@ -305,6 +335,7 @@ namespace AssemblyCSharp.Tests
             Turn(0, 2, 0, 0);
             Assert.Equal(Game.State.FINISHED, game.state);
             Assert.Equal(0, game.winningPlayerId);
+            Assert.Equal(Game.FinishState.COMPLETE, game.finishState);
             var shown = Scene.Run("show");
             Assert.Contains("GameUIFinishedSinglePlayerPanel.titleLbl: You defeated The Admiral!", shown);
             Assert.Contains("ChatBox.mainLbl: Well fought.", shown);
