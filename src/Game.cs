@@ -458,6 +458,7 @@ public class Game : IJSONEncodable, IJSONEntity
 		{
 			// players[1] wins, which in AI games means the AI opponent.
 			this.winningPlayerId = players[1].id;
+            this.finishState = FinishState.COMPLETE;
             UpdateState(State.FINISHED);
 
             if (settings.type == Type.AI)
@@ -496,6 +497,7 @@ public class Game : IJSONEncodable, IJSONEntity
 		if (command_ships_2.Count == 0 || attackers_2.Count == 0)
 		{
 			this.winningPlayerId = players[0].id;
+            this.finishState = FinishState.COMPLETE;
             UpdateState(State.FINISHED);
 
 			if (settings.type == Type.AI)
@@ -1034,7 +1036,7 @@ public class Game : IJSONEncodable, IJSONEntity
 
         if (activatedSearcherBoardEntity != null)
         {
-            // The reveal stores the target by id in boardEntity2UId; ProcessTurnAction looks it up
+            // The reveal stores the target's UId in boardEntity2UId; ProcessTurnAction looks it up
             // with GetEntityByUId.
             if (currentTurn == null || currentTurn.actions.Count == 0)
             {
@@ -1042,7 +1044,7 @@ public class Game : IJSONEncodable, IJSONEntity
                 {
                     type = TurnAction.Type.REVEAL_ENTITY,
                     boardEntityId = activatedSearcherBoardEntity.id,
-                    boardEntity2UId = targetBoardEntity.id
+                    boardEntity2UId = targetBoardEntity.GetUId()
                 };
                 SubmitTurnAction();
             }
@@ -1073,6 +1075,7 @@ public class Game : IJSONEncodable, IJSONEntity
             var prevTurnPlayerId = currentTurnPlayerId ;
             var prevCurrentTurn = currentTurn != null ? currentTurn.Clone() : null;
             var prevCurrentTurnAction = currentTurnAction ;
+            var prevTurnHistoryCount = turnHistory.Count ;
 
             // Runs the action without animation so ConvertToJSON below serialises the post-action
             // state. It is started before the request is built, and the synchronous part of the
@@ -1084,35 +1087,41 @@ public class Game : IJSONEncodable, IJSONEntity
             isProcessingTurnAction = true ;
 
             // Multiplayer submit: the action is first applied locally without animation so the
-            // uploaded state already contains it, then on server success the board, turn player,
-            // current turn and action are restored from the snapshots taken above and the action
-            // is replayed with animation. Changing what is snapshotted before this call breaks
-            // that rollback.
+            // uploaded state already contains it, then on the server's answer the board, turn
+            // player, current turn, action and turn history are restored from the snapshots taken
+            // above; on success the action is replayed with animation, on failure the state is
+            // restored too and the turn goes on. Changing what is snapshotted before this call
+            // breaks that rollback.
             HTTPRequest request = ServerManager.SubmitGameMove (
                 DoomstarUser.me.id , multiplayerMatchId , ConvertToJSON() , GetCurrentTurnPlayer().doomstarUser.id, 
-                state == State.FINISHED ? GetPlayerById(winningPlayerId).doomstarUser.id : -2,
+                state == State.FINISHED ? (winningPlayerId < 0 ? -1 : GetPlayerById(winningPlayerId).doomstarUser.id) : -2,
                 (serverResponse) => {
+                    // Restores the pre-submit board so the animated replay in
+                    // FinaliseSubmitTurnAction starts from the same positions the unanimated
+                    // pass started from (without this the action would be applied twice), and
+                    // so a rejected submit leaves the game as it was before the action.
+                    board.ImportBoard(new JSONWrapper(prevBoardJSON)) ;
+                    currentTurnPlayerId = prevTurnPlayerId ;
+                    currentTurn = prevCurrentTurn ;
+                    currentTurnAction = prevCurrentTurnAction ;
+
+                    // The unanimated pass may have completed the turn and appended to
+                    // turnHistory; drop that entry so the replay's CompleteTurn does not add a
+                    // duplicate.
+                    if (turnHistory.Count > prevTurnHistoryCount)
+                        turnHistory.RemoveAt(turnHistory.Count - 1) ;
+
                     if (serverResponse.isSuccess)
                     {
-                        // Restores the pre-submit board so the animated replay in
-                        // FinaliseSubmitTurnAction starts from the same positions the unanimated
-                        // pass started from; without this the action would be applied twice.
-                        board.ImportBoard(new JSONWrapper(prevBoardJSON)) ;
-                        currentTurnPlayerId = prevTurnPlayerId ;
-                        currentTurn = prevCurrentTurn ;
-                        currentTurnAction = prevCurrentTurnAction ;
-
-                        // The unanimated pass may have completed the turn and appended to
-                        // turnHistory; drop that entry so the replay's CompleteTurn does not add a
-                        // duplicate.
-                        if (turnHistory.Count > 0)
-                            turnHistory.RemoveAt(turnHistory.Count - 1) ;
-                        
                         if (prevState != State.IN_PROGRESS){
                             GameRender.instance.UpdateAllEntities () ;
                         }
                         FinaliseSubmitTurnAction ();
                     }else{
+                        UpdateState(prevState) ;
+                        ClearValidBoardEntitiesToActCache () ;
+                        isProcessingTurnAction = false ;
+                        GameRender.instance.UpdateAllEntities () ;
                         WindowManager.instance.OpenWindowOverlay<AlertWindow>(new AlertWindowParams(){
                             title = "GAME TURN ERROR" ,
                             message = serverResponse.message ,
@@ -1237,7 +1246,7 @@ public class Game : IJSONEncodable, IJSONEntity
     {
         ClearValidBoardEntitiesToActCache();
 
-        var fightingMoveTurnActions = currentTurn.actions.FindAll(_action => _action.type == TurnAction.Type.MOVE);
+        var fightingMoveTurnActions = currentTurn != null ? currentTurn.actions.FindAll(_action => _action.type == TurnAction.Type.MOVE) : new List<TurnAction>();
         // Two or more MOVE actions in one turn can only come from fighters, so each mover is
         // marked as a known fighter.
         if (fightingMoveTurnActions.Count > 1)
@@ -1644,6 +1653,7 @@ public class Game : IJSONEncodable, IJSONEntity
                 var targetBoardEntity = board.GetEntityByUId(turnAction.boardEntity2UId);
                 if (targetBoardEntity != null)
                 {
+                    targetBoardEntity.Reveal();
                     GameRender.instance.GetBoardEntityRenderByEntity(targetBoardEntity).UpdateVisibility();
                 }
                 else
@@ -1682,7 +1692,7 @@ public class Game : IJSONEncodable, IJSONEntity
                 if (attackingEntity.type == BoardEntity.Type.CARRIER)
                 {
                     DestroyEntity(defenceEntity, attackingEntity);
-                    ProcessAIConflictDialogue(attackEntities[0]);
+                    ProcessAIConflictDialogue(defenceEntity);
                     attackingEntity.SetPosition(position);
                 }else {
                     attackingEntity.Destroy();
