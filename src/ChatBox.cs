@@ -1,4 +1,3 @@
-using MiroRix.Utils;
 using System.Collections;
 using System.Collections.Generic;
 using TMPro;

@@ -1,5 +1,4 @@
 using UnityEngine;
-using MiroRix.Utils;
 using System.Collections;
 using System.Collections.Generic;
 using System;
@@ -7,7 +6,7 @@ using System.Text;
 using Steamworks;
 using BestHTTP;
 using static AI;
-using Json = MiroRix.Utils.WhyMiniJSON ;
+using Json = MiniJSON ;
 
 using MiroRix.UI;
 

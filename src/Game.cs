@@ -5,7 +5,6 @@ using UnityEngine.Analytics;
 using System.Collections;
 using BestHTTP;
 using MiroRix.UI;
-using MiroRix.Utils;
 
 public class Game : IJSONEncodable, IJSONEntity
 {

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using BestHTTP;
 using I2.Loc;
 using MiroRix.UI;
-using MiroRix.Utils;
 using TMPro;
 using UnityEngine;
 using UnityEngine.Events;

@@ -1,6 +1,5 @@
 using BestHTTP;
 using MiroRix.UI;
-using MiroRix.Utils;
 using I2.Loc;
 using System.Collections;
 using System.Collections.Generic;

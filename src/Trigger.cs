@@ -1,6 +1,5 @@
 using static AI;
 using UnityEngine;
-using MiroRix.Utils;//for Logger
 
 public class Trigger { 
     public enum Type{

@@ -2,7 +2,6 @@
 using System;
 using System.Collections.Generic;
 
-using MiroRix.Utils;//for Logger
 #endregion
 
 /// <summary>

@@ -1,7 +1,6 @@
 #region Header
 using System;
 
-using MiroRix.Utils;//for Logger
 #endregion
 
 
