@@ -820,15 +820,15 @@ public class Game : IJSONEncodable, IJSONEntity
                 {
                     for (int i = 0; i < aliveFighters.Count; i++)
                     {
-                        var prevMoveSequence = aliveFighters[i];
-                        var prevMoveEntities = board.GetBoardEntitiesByPositionAndPlayer(prevMoveSequence.position, GetOpponentOfPlayer(player));
-                        if (prevMoveEntities.Count > 0 && prevMoveSequence.type == BoardEntity.Type.LIGHT_FIGHTER && prevMoveEntities[0].IsMinefield() )
+                        var movedFighter = aliveFighters[i];
+                        var prevMoveEntities = board.GetBoardEntitiesByPositionAndPlayer(movedFighter.position, GetOpponentOfPlayer(player));
+                        if (prevMoveEntities.Count > 0 && movedFighter.type == BoardEntity.Type.LIGHT_FIGHTER && prevMoveEntities[0].IsMinefield() )
                         {
                             //if light fighter just moved to Minefield, then can't do anything other than move 1 more step
-                            cachedValidBoardEntityActions[player].Add(new TurnAction() { type = TurnAction.Type.MOVE, boardEntity = prevMoveSequence });
+                            cachedValidBoardEntityActions[player].Add(new TurnAction() { type = TurnAction.Type.MOVE, boardEntity = movedFighter });
                             currentMovePromptType = MovePromptType.LIGHT_FIGHTER_MINEFIELD_RESOLUTION;
 
-                            InputManager.instance.AutoSelectBoardEntity(prevMoveSequence); //lighht fighter movement needs autoselect
+                            InputManager.instance.AutoSelectBoardEntity(movedFighter); //lighht fighter movement needs autoselect
 
                             break ;
                         }
