@@ -735,7 +735,7 @@ public class Game : IJSONEncodable, IJSONEntity
 		cachedValidBoardEntityActions[player] = new List<TurnAction>();
 
 		//CALCULATIONS for ESCAPES
-		List<BoardEntity> fightersAlreadyMoved = new List<BoardEntity>();
+		List<BoardEntity> entitiesAlreadyMoved = new List<BoardEntity>();
 		{
 			if (currentTurn != null)
 			{
@@ -743,10 +743,10 @@ public class Game : IJSONEncodable, IJSONEntity
 				for (int i = 0, icount = moveSequences.Count; i < icount; i++)
 				{
 					var prevMoveSequence = moveSequences[i];
-					var fighterBoardEntity = board.GetEntityById(player.id, prevMoveSequence.boardEntityId);
-					if (fighterBoardEntity != null && !fightersAlreadyMoved.Contains(fighterBoardEntity))
+					var movedBoardEntity = board.GetEntityById(player.id, prevMoveSequence.boardEntityId);
+					if (movedBoardEntity != null && !entitiesAlreadyMoved.Contains(movedBoardEntity))
 					{
-						fightersAlreadyMoved.Add(fighterBoardEntity);
+						entitiesAlreadyMoved.Add(movedBoardEntity);
 					}
 				}
 			}
@@ -756,7 +756,7 @@ public class Game : IJSONEncodable, IJSONEntity
 
 		// With no prior move this turn, every entity may act unless an activation has already been
 		// made. In that case only the activated entity may move.
-		if (fightersAlreadyMoved.Count == 0)
+		if (entitiesAlreadyMoved.Count == 0)
 		{
 			TurnAction activatedTurnSequence = null;
 			if (currentTurn != null)
@@ -786,14 +786,14 @@ public class Game : IJSONEncodable, IJSONEntity
                 currentMovePromptType = MovePromptType.ALL;
             }
 		}
-		else if (fightersAlreadyMoved.Count >= 1)
+		else if (entitiesAlreadyMoved.Count >= 1)
 		{
-            var aliveFighters = fightersAlreadyMoved.FindAll(ent => ent.IsFighter());
+            var movedFighters = entitiesAlreadyMoved.FindAll(ent => ent.IsFighter());
             // Moved entities exist but none is a fighter. The only follow-up offered is a Searcher
             // that moved and has not yet activated.
-            if (aliveFighters.Count == 0)
+            if (movedFighters.Count == 0)
             {
-                var movingBoardEntity = fightersAlreadyMoved[0];
+                var movingBoardEntity = entitiesAlreadyMoved[0];
 
                 if (movingBoardEntity.type == BoardEntity.Type.SEARCHER)
                 {
@@ -805,12 +805,12 @@ public class Game : IJSONEncodable, IJSONEntity
                     }
                 }
             }
-            else if (aliveFighters.Count >= 1)
+            else if (movedFighters.Count >= 1)
             {
                 // Looks up enemies on the first moved fighter's tile. Non-empty means the fighter
                 // is in contact, and if the contact is a Command Ship no further fighter move is
                 // allowed.
-                var unternalFighterMoveEntities = board.GetBoardEntitiesByPositionAndPlayer(fightersAlreadyMoved[0].position, GetOpponentOfPlayer(player));
+                var unternalFighterMoveEntities = board.GetBoardEntitiesByPositionAndPlayer(entitiesAlreadyMoved[0].position, GetOpponentOfPlayer(player));
                 if (unternalFighterMoveEntities.Count > 0 && unternalFighterMoveEntities[0].type == BoardEntity.Type.COMMAND_SHIP)
                 {///special Command Ship provision rule
                     //don't allow internal fighter move
@@ -818,9 +818,9 @@ public class Game : IJSONEncodable, IJSONEntity
                 }
                 else
                 {
-                    for (int i = 0; i < aliveFighters.Count; i++)
+                    for (int i = 0; i < movedFighters.Count; i++)
                     {
-                        var movedFighter = aliveFighters[i];
+                        var movedFighter = movedFighters[i];
                         var prevMoveEntities = board.GetBoardEntitiesByPositionAndPlayer(movedFighter.position, GetOpponentOfPlayer(player));
                         if (prevMoveEntities.Count > 0 && movedFighter.type == BoardEntity.Type.LIGHT_FIGHTER && prevMoveEntities[0].IsMinefield() )
                         {
@@ -836,29 +836,29 @@ public class Game : IJSONEncodable, IJSONEntity
 
                     // After exactly one fighter move, the player may move one other fighter. The
                     // moved fighter is excluded by id.
-                    if (aliveFighters.Count == 1 && currentMovePromptType != MovePromptType.LIGHT_FIGHTER_MINEFIELD_RESOLUTION)
+                    if (movedFighters.Count == 1 && currentMovePromptType != MovePromptType.LIGHT_FIGHTER_MINEFIELD_RESOLUTION)
                     {
                         var playerBoardEntities = board.GetBoardEntitiesByPlayer(player);
                         for (int i = 0; i < playerBoardEntities.Count; i++)
                         {
                             BoardEntity playerBoardEntity = playerBoardEntities[i];
-                            if (playerBoardEntity.IsFighter() && playerBoardEntity.id != aliveFighters[0].id)
+                            if (playerBoardEntity.IsFighter() && playerBoardEntity.id != movedFighters[0].id)
                             {
                                 cachedValidBoardEntityActions[player].Add(new TurnAction() { type = TurnAction.Type.MOVE, boardEntity = playerBoardEntity });
                                 currentMovePromptType = MovePromptType.ANOTHER_FIGHTER_MOVE;
                             }
                         }
                     }
-                    else if (aliveFighters.Count == 2 && aliveFighters[0].IsAlive() && aliveFighters[1].IsAlive() && aliveFighters[0].position == aliveFighters[1].position)
+                    else if (movedFighters.Count == 2 && movedFighters[0].IsAlive() && movedFighters[1].IsAlive() && movedFighters[0].position == movedFighters[1].position)
                     {
                         //if both fighters attacked an enemy together, but the fleeing ship is different from the original attacking ship, show escape button
-                        if (aliveFighters[0].type != aliveFighters[1].type || aliveFighters[0].direction != aliveFighters[1].direction)
+                        if (movedFighters[0].type != movedFighters[1].type || movedFighters[0].direction != movedFighters[1].direction)
                         {
                             //if the normal location doesn't have an opposition ship, then show escape button
                             if (unternalFighterMoveEntities.Count == 0)
                             {
-                                cachedValidBoardEntityActions[player].Add(new TurnAction() { type = TurnAction.Type.PROCESS_CONFLICTS, boardEntity = aliveFighters[0] });
-                                cachedValidBoardEntityActions[player].Add(new TurnAction() { type = TurnAction.Type.PROCESS_CONFLICTS, boardEntity = aliveFighters[1] });
+                                cachedValidBoardEntityActions[player].Add(new TurnAction() { type = TurnAction.Type.PROCESS_CONFLICTS, boardEntity = movedFighters[0] });
+                                cachedValidBoardEntityActions[player].Add(new TurnAction() { type = TurnAction.Type.PROCESS_CONFLICTS, boardEntity = movedFighters[1] });
                                 currentMovePromptType = MovePromptType.CHOOSE_FIGHTER_RETREAT;
                             }
                             else
