@@ -810,8 +810,8 @@ public class Game : IJSONEncodable, IJSONEntity
                 // Looks up enemies on the first moved fighter's tile. Non-empty means the fighter
                 // is in contact, and if the contact is a Command Ship no further fighter move is
                 // allowed.
-                var unternalFighterMoveEntities = board.GetBoardEntitiesByPositionAndPlayer(entitiesAlreadyMoved[0].position, GetOpponentOfPlayer(player));
-                if (unternalFighterMoveEntities.Count > 0 && unternalFighterMoveEntities[0].type == BoardEntity.Type.COMMAND_SHIP)
+                var opponentEntitiesAtFirstMove = board.GetBoardEntitiesByPositionAndPlayer(entitiesAlreadyMoved[0].position, GetOpponentOfPlayer(player));
+                if (opponentEntitiesAtFirstMove.Count > 0 && opponentEntitiesAtFirstMove[0].type == BoardEntity.Type.COMMAND_SHIP)
                 {///special Command Ship provision rule
                     //don't allow internal fighter move
                     currentMovePromptType = MovePromptType.NONE;
@@ -855,7 +855,7 @@ public class Game : IJSONEncodable, IJSONEntity
                         if (movedFighters[0].type != movedFighters[1].type || movedFighters[0].direction != movedFighters[1].direction)
                         {
                             //if the normal location doesn't have an opposition ship, then show escape button
-                            if (unternalFighterMoveEntities.Count == 0)
+                            if (opponentEntitiesAtFirstMove.Count == 0)
                             {
                                 cachedValidBoardEntityActions[player].Add(new TurnAction() { type = TurnAction.Type.PROCESS_CONFLICTS, boardEntity = movedFighters[0] });
                                 cachedValidBoardEntityActions[player].Add(new TurnAction() { type = TurnAction.Type.PROCESS_CONFLICTS, boardEntity = movedFighters[1] });
