@@ -548,8 +548,8 @@ public class Game : IJSONEncodable, IJSONEntity
     {
         Debug.Log("CheckForWinAchievements");
 
-        var myBoardEntity = board.GetAllEntities().FindAll(ent => ent.owner == Player.me );
-        var deadEntities = myBoardEntity.FindAll(ent => !ent.IsAlive());
+        var myBoardEntities = board.GetAllEntities().FindAll(ent => ent.owner == Player.me );
+        var deadEntities = myBoardEntities.FindAll(ent => !ent.IsAlive());
         if (deadEntities.Count == 0)
         {
             DoomstarAchievements.RecordAchievement(AchievementID.WIN_FLAWLESS);
