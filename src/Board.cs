@@ -615,12 +615,12 @@ public class Board : IJSONEncodable, IJSONEntity {
 	}
 
 	public void ImportBoard(JSONWrapper json) {
-		List<BoardEntity> astroidBoardEntities = json.GetList<BoardEntity>("neutralEntities");
+		List<BoardEntity> importedNeutralBoardEntities = json.GetList<BoardEntity>("neutralEntities");
 		List<BoardEntity> importedP1BoardEntities = json.GetList<BoardEntity>("p1Entities");
 		List<BoardEntity> importedP2BoardEntities = json.GetList<BoardEntity>("p2Entities");
 
 		foreach (BoardEntity neutralBoardEntity in neutralBoardEntities) {
-			neutralBoardEntity.PopulateFromOtherBoardEntity(astroidBoardEntities.Find(obj => obj.id == neutralBoardEntity.id));
+			neutralBoardEntity.PopulateFromOtherBoardEntity(importedNeutralBoardEntities.Find(obj => obj.id == neutralBoardEntity.id));
 		}
 
 		foreach (BoardEntity entity in p1BoardEntities) {
