@@ -205,7 +205,7 @@ public class Board : IJSONEncodable, IJSONEntity {
 		}
 
 		List<BoardEntity> unplacedBoardEntities = GetBoardEntitiesByPlayer(Player.me).FindAll(ent => ent.position == null);
-		List<BoardEntity.Type> placedTypes = new List<BoardEntity.Type>();
+		List<BoardEntity.Type> badgedTypes = new List<BoardEntity.Type>();
 		for (int i = 0; i < unplacedBoardEntities.Count; i++) {
 			BoardEntity boardEntity = unplacedBoardEntities[i];
 			// The ignored entity is counted as if it were already placed. For example, 3 unplaced
@@ -214,8 +214,8 @@ public class Board : IJSONEncodable, IJSONEntity {
 				continue;
 			}
 
-			if (!placedTypes.Contains(boardEntity.type)) {
-				placedTypes.Add(boardEntity.type);
+			if (!badgedTypes.Contains(boardEntity.type)) {
+				badgedTypes.Add(boardEntity.type);
 
 				BoardEntityRender boardEntityRender = GameRender.instance.GetBoardEntityRenderByEntity(boardEntity);
 				boardEntityRender.ToggleQuantity(true);
