@@ -55,9 +55,9 @@ public class ExistingGameRow : MonoBehaviour {
         bool isMyTurn = multiplayerGameInfo.turnId == DoomstarUser.me.id;
         // The local user counts as player 1 only if their id matches; otherwise the row treats
         // them as player 2.
-        bool isPlayer = multiplayerGameInfo.player1Id == DoomstarUser.me.id;
-        bool isVictory = multiplayerGameInfo.status == MultiplayerGameInfo.Status.Ended && (isPlayer ? multiplayerGameInfo.player1Id == multiplayerGameInfo.winnerId : multiplayerGameInfo.player2Id == multiplayerGameInfo.winnerId);
-        bool isOtherUserOnline = isPlayer ? multiplayerGameInfo.player2Online : multiplayerGameInfo.player1Online;
+        bool isPlayer1 = multiplayerGameInfo.player1Id == DoomstarUser.me.id;
+        bool isVictory = multiplayerGameInfo.status == MultiplayerGameInfo.Status.Ended && (isPlayer1 ? multiplayerGameInfo.player1Id == multiplayerGameInfo.winnerId : multiplayerGameInfo.player2Id == multiplayerGameInfo.winnerId);
+        bool isOtherUserOnline = isPlayer1 ? multiplayerGameInfo.player2Online : multiplayerGameInfo.player1Online;
 
         onlineInd.SetActive(isOtherUserOnline);
         offlineInd.SetActive(!isOtherUserOnline);
@@ -72,10 +72,10 @@ public class ExistingGameRow : MonoBehaviour {
                 opponentNameLbl.text = "[WAITING]\n<size=-10>Password: " + multiplayerGameInfo.password + "</size>";
             }
         } else if (multiplayerGameInfo.status == MultiplayerGameInfo.Status.Ended) {
-            opponentNameLbl.text = (isPlayer ? multiplayerGameInfo.player2Name : multiplayerGameInfo.player1Name) + "\n<size=-12>" + ((isPlayer ? multiplayerGameInfo.player2Online : multiplayerGameInfo.player1Online) ? "[ONLINE]" : "<#777777>[OFFLINE]</color>") + "</size>";
+            opponentNameLbl.text = (isPlayer1 ? multiplayerGameInfo.player2Name : multiplayerGameInfo.player1Name) + "\n<size=-12>" + ((isPlayer1 ? multiplayerGameInfo.player2Online : multiplayerGameInfo.player1Online) ? "[ONLINE]" : "<#777777>[OFFLINE]</color>") + "</size>";
             lastTurnTitleLbl.text = isVictory ? "You won!" : "You lost";
         } else {
-            opponentNameLbl.text = (isPlayer ? multiplayerGameInfo.player2Name : multiplayerGameInfo.player1Name) + "\n<size=-12>" + ((isPlayer ? multiplayerGameInfo.player2Online : multiplayerGameInfo.player1Online) ? "[ONLINE]" : "<#777777>[OFFLINE]</color>") + "</size>";
+            opponentNameLbl.text = (isPlayer1 ? multiplayerGameInfo.player2Name : multiplayerGameInfo.player1Name) + "\n<size=-12>" + ((isPlayer1 ? multiplayerGameInfo.player2Online : multiplayerGameInfo.player1Online) ? "[ONLINE]" : "<#777777>[OFFLINE]</color>") + "</size>";
         }
         opponentNameLbl.text = opponentNameLbl.text;
 
@@ -83,7 +83,7 @@ public class ExistingGameRow : MonoBehaviour {
         DateTime dateTimeNow = DateTime.UtcNow;
         lastTurnLbl.text = (dateTimeNow - multiplayerGameInfo.lastEdited).TotalSeconds.FormatTimeSingle() + " ago";
 
-        oppSteamId = isPlayer ? multiplayerGameInfo.player2SteamID : multiplayerGameInfo.player1SteamID;
+        oppSteamId = isPlayer1 ? multiplayerGameInfo.player2SteamID : multiplayerGameInfo.player1SteamID;
         // An empty id means no opponent avatar to fetch, and the earlier image state stays as it
         // is.
         if (oppSteamId.Length > 0) {
