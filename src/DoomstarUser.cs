@@ -145,8 +145,8 @@ public class DoomstarUser : IJSONEncodable, IJSONEntity
 
     public static void LoadLargeSteamAvatar(CSteamID steamId)
     {
-        int success = SteamFriends.GetLargeFriendAvatar(steamId);
-        if (success != -1)
+        int avatarId = SteamFriends.GetLargeFriendAvatar(steamId);
+        if (avatarId != -1)
         {
             OnSteamAvatarLoaded(steamId, 184, 184);
         }
@@ -155,8 +155,8 @@ public class DoomstarUser : IJSONEncodable, IJSONEntity
     public static void LoadMediumSteamAvatar(CSteamID steamId)
     {
         SteamFriends.RequestUserInformation(steamId, false);
-        int success = SteamFriends.GetMediumFriendAvatar(steamId);
-        if (success > 0)
+        int avatarId = SteamFriends.GetMediumFriendAvatar(steamId);
+        if (avatarId > 0)
         {
             OnSteamAvatarLoaded(steamId, 64, 64);
         }
