@@ -436,9 +436,9 @@ public class AILogic
             for (k = 0; k < len3; k++)
             {
                TurnAction potentialMoveNextTurn = potentialMovesNextTurn[k];
-               int n2 = potentialMoveNextTurn.subMoves.Count;
+               int subMoveCount = potentialMoveNextTurn.subMoves.Count;
 
-               for (l = 0; l < n2; l++)
+               for (l = 0; l < subMoveCount; l++)
                {
                   BoardEntity oppBoardEntity = Game.instance.board.GetBoardEntityByPositionAndPlayer(potentialMoveNextTurn.subMoves[l].endPosition, aiOpponent);
                   if (oppBoardEntity != null)
