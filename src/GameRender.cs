@@ -217,10 +217,10 @@ public class GameRender : MonoBehaviour {
 
 		List<BoardPosition> placementPositions = game.board.GetSelectionPositions(player);
 		for ( int i = 0; i < placementPositions.Count; i++ ) {
-			BoardPosition pos2 = placementPositions [i];
+			BoardPosition placementPosition = placementPositions [i];
 			// Placement tiles always get the local player's placement state, whatever player was
 			// passed in.
-			GetBoardTileRenderByPosition(pos2).SetBaseState( BoardTileRender.GetMyBasePlacementState() );
+			GetBoardTileRenderByPosition(placementPosition).SetBaseState( BoardTileRender.GetMyBasePlacementState() );
 		}
 
 		CreateSelectionBoardTiles(player, totalRows);
@@ -325,10 +325,10 @@ public class GameRender : MonoBehaviour {
 	}
 
 	BoardEntityRender GenerateBoardEntityPrefab(BoardEntity entity) {
-		BoardEntityRender boardEntityPrefab = Instantiate(this.boardEntityPrefab);
-		boardEntityPrefab.transform.SetParent( entityHolder.transform );
-		boardEntityPrefab.Init( entity );
-		return boardEntityPrefab;
+		BoardEntityRender boardEntityRender = Instantiate(this.boardEntityPrefab);
+		boardEntityRender.transform.SetParent( entityHolder.transform );
+		boardEntityRender.Init( entity );
+		return boardEntityRender;
 	}
 	#endregion
 
