@@ -245,7 +245,7 @@ public class AILogic
       float rnd = UnityEngine.Random.Range(0, 1f);
       if (rnd < 0.25f)
       {
-         float chatLength = TriggerDialogue(Lexicon.CharacterTextType.Thinking);
+         TriggerDialogue(Lexicon.CharacterTextType.Thinking);
          yield return new WaitForSeconds(0.2f);
       }
 
@@ -552,8 +552,7 @@ public class AILogic
                Debug.Log("DOOMSTARRRRRRRRRRR - targetBoardTile.aiAttackingProspect[move.boardEntity]:" + targetBoardTile.aiEstimatedDefence[lastMove.boardEntity] + ", targetBoardTile.aiSubsequentDanger[move.boardEntity]:" + targetBoardTile.aiSubsequentDanger[lastMove.boardEntity] + ", dir:" + (lastMove.endPosition - lastMove.boardEntity.position));
             }
 
-            float aiWeight = ParsePersonality(aiPlayer.ai, lastMove.boardEntity, myAttackingPower, myDefendingPower, targetBoardTile, targetBoardEntity);
-            possibleTurnAction.aiWeight = aiWeight;
+            possibleTurnAction.aiWeight = ParsePersonality(aiPlayer.ai, lastMove.boardEntity, myAttackingPower, myDefendingPower, targetBoardTile, targetBoardEntity);
 
             allPossibleTurnActions.Add(possibleTurnAction);
          }
