@@ -49,7 +49,7 @@ public class CameraManager : MonoBehaviour {
 		mainCam.transform.LookAt(centreBoardPos);
 
 		// Adjust back/forwards pos according to board length for viewing pleasure, so we don't see so much greyscale in a 5 long board
-		int lengthDifference = 9 - boardLength;
+		int lengthDifference = Board.DEFAULT_LENGTH - boardLength;
 		// Each row under 9 moves the camera 15 units forward. A 5-long board moves it 60 units
 		// closer, and a board longer than 9 moves it back.
 		mainCam.transform.Translate( mainCam.transform.forward * (lengthDifference * 15f), Space.World );
