@@ -135,8 +135,8 @@ public class GameUIManager : MonoBehaviour {
 
 			isGameOverReveal = true;
 			var enemyBoardEntities = Game.instance.board.GetBoardEntitiesByPlayer(Player.me.GetOpponent());
-			for(int i1 = 0; i1 < enemyBoardEntities.Count; i1++) {
-				var enemyBoardEntity = enemyBoardEntities[i1];
+			for(int i = 0; i < enemyBoardEntities.Count; i++) {
+				var enemyBoardEntity = enemyBoardEntities[i];
 				enemyBoardEntity.GameOverReveal();
 
 				GameRender.instance.GetBoardEntityRenderByEntity(enemyBoardEntity).UpdateVisibility();
@@ -146,8 +146,8 @@ public class GameUIManager : MonoBehaviour {
 
 			isGameOverReveal = false;
 			var enemyBoardEntities = Game.instance.board.GetBoardEntitiesByPlayer(Player.me.GetOpponent());
-			for(int i1 = 0; i1 < enemyBoardEntities.Count; i1++) {
-				var enemyBoardEntity = enemyBoardEntities[i1];
+			for(int i = 0; i < enemyBoardEntities.Count; i++) {
+				var enemyBoardEntity = enemyBoardEntities[i];
 				enemyBoardEntity.GameOverUnreveal();
 
 				GameRender.instance.GetBoardEntityRenderByEntity(enemyBoardEntity).UpdateVisibility();

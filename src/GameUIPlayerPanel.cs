@@ -50,8 +50,8 @@ public class GameUIPlayerPanel : MonoBehaviour {
 			return;
 		}
 
-		for(int i1 = allGames.Count - 1; i1 >= 0; i1--) {
-			MultiplayerGameInfo matchInfo = allGames[i1];
+		for(int i = allGames.Count - 1; i >= 0; i--) {
+			MultiplayerGameInfo matchInfo = allGames[i];
 			if(matchInfo.id == game.multiplayerMatchId) {
 				RefreshOnline(matchInfo);
 				break;

@@ -35,7 +35,7 @@ public class OverlayUIManager : MonoBehaviour
 	}
 
 	private void InitMatchAlerts() {
-		for(int i1 = 0; i1 < 10; i1++) {
+		for(int i = 0; i < 10; i++) {
 			MatchAlert matchAlert = this.CustomInstantiate(matchAlertPfb, false);
 			matchAlert.transform.SetParent(matchAlertHolder);
 			matchAlert.transform.localScale = Vector3.one;
@@ -45,11 +45,11 @@ public class OverlayUIManager : MonoBehaviour
 	}
 
 	private void RefreshAlerts(List<MultiplayerGameInfo> updatedGames) {
-		for(int i1 = 0; i1 < matchAlerts.Count; i1++) {
-			MatchAlert matchAlert = matchAlerts[i1];
-			if(i1 < updatedGames.Count && (SceneManager.instance.game == null || SceneManager.instance.game.multiplayerMatchId != updatedGames[i1].id)) {
+		for(int i = 0; i < matchAlerts.Count; i++) {
+			MatchAlert matchAlert = matchAlerts[i];
+			if(i < updatedGames.Count && (SceneManager.instance.game == null || SceneManager.instance.game.multiplayerMatchId != updatedGames[i].id)) {
 				matchAlert.gameObject.SetActive(true);
-				matchAlert.Init(updatedGames[i1]);
+				matchAlert.Init(updatedGames[i]);
 			} else {
 				matchAlert.gameObject.SetActive(false);
 			}
