@@ -67,43 +67,43 @@ public class GamePlayerShipsWindow : DoomstarWindow
             shipPanels.RemoveAt(0);
         }
 
-        System.Collections.Generic.List<BoardEntityCollection> bodSetHidden = BoardEntity.CreateBoardEntityCollections(hiddenShips);
-        System.Collections.Generic.List<BoardEntityCollection> bodSetVisible = BoardEntity.CreateBoardEntityCollections(visibleShips);
-        System.Collections.Generic.List<BoardEntityCollection> bodSetDestroyed = BoardEntity.CreateBoardEntityCollections(destroyedShips);
+        System.Collections.Generic.List<BoardEntityCollection> hiddenCollections = BoardEntity.CreateBoardEntityCollections(hiddenShips);
+        System.Collections.Generic.List<BoardEntityCollection> visibleCollections = BoardEntity.CreateBoardEntityCollections(visibleShips);
+        System.Collections.Generic.List<BoardEntityCollection> destroyedCollections = BoardEntity.CreateBoardEntityCollections(destroyedShips);
 
         // Without fleet display, hidden ships still count in the number label but get no panels,
         // and a not-available label stands in.
         hiddenNotAvailableLbl.gameObject.SetActive(!Game.instance.settings.isShowFleets);
         if (Game.instance.settings.isShowFleets)
         {
-            for (int i = 0; i < bodSetHidden.Count; i++)
+            for (int i = 0; i < hiddenCollections.Count; i++)
             {
                 GamePlayerShipsPanel shipPanel = AssetsManager.instance.GetNextExistingShipPanel();
                 shipPanel.transform.SetParent(hiddenContentView);
                 // Reparenting can change scale, so it is reset to one after each move.
                 shipPanel.transform.localScale = UnityEngine.Vector3.one;
-                shipPanel.Init(param.player, bodSetHidden[i]);
+                shipPanel.Init(param.player, hiddenCollections[i]);
                 shipPanel.gameObject.SetActive(true);
                 shipPanels.Add(shipPanel);
             }
         }
 
-        for (int i = 0; i < bodSetVisible.Count; i++)
+        for (int i = 0; i < visibleCollections.Count; i++)
         {
             GamePlayerShipsPanel shipPanel = AssetsManager.instance.GetNextExistingShipPanel();
             shipPanel.transform.SetParent(visibleContentView);
             shipPanel.transform.localScale = UnityEngine.Vector3.one;
-            shipPanel.Init(param.player, bodSetVisible[i]);
+            shipPanel.Init(param.player, visibleCollections[i]);
             shipPanel.gameObject.SetActive(true);
             shipPanels.Add(shipPanel);
         }
 
-        for (int i = 0; i < bodSetDestroyed.Count; i++)
+        for (int i = 0; i < destroyedCollections.Count; i++)
         {
             GamePlayerShipsPanel shipPanel = AssetsManager.instance.GetNextExistingShipPanel();
             shipPanel.transform.SetParent(destroyedContentView);
             shipPanel.transform.localScale = UnityEngine.Vector3.one;
-            shipPanel.Init(param.player, bodSetDestroyed[i]);
+            shipPanel.Init(param.player, destroyedCollections[i]);
             shipPanel.gameObject.SetActive(true);
             shipPanels.Add(shipPanel);
         }
