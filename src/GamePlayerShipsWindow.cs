@@ -46,8 +46,8 @@ public class GamePlayerShipsWindow : DoomstarWindow
     /// </summary>
     private void Refresh()
     {
-        string playerName = param.player.IsMe() ? "Your Fleet" : param.player.name + "'s Fleet";
-        headerLbl.text = playerName.ToUpper();
+        string fleetTitle = param.player.IsMe() ? "Your Fleet" : param.player.name + "'s Fleet";
+        headerLbl.text = fleetTitle.ToUpper();
 
         System.Collections.Generic.List<BoardEntity> allPlayerShips = Game.instance.board.GetAllEntities().FindAll(ent => ent.owner == param.player);
 
