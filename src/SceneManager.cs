@@ -131,7 +131,7 @@ public class SceneManager : MonoBehaviour
         gameRender.Init(game);
         gameUIManager.Init(game);
 
-        var anchorPos = new Vector3((game.board.width/2f - 0.5f) * 5.3f, 0, -(game.board.length / 2f + (Player.me.id == 0 ? 0.5f : -2f)) * 5.3f);
+        var anchorPos = new Vector3((game.board.width/2f - 0.5f) * GameRender.BOARD_SIZE_FACTOR, 0, -(game.board.length / 2f + (Player.me.id == 0 ? 0.5f : -2f)) * GameRender.BOARD_SIZE_FACTOR);
         cameraManager.InitCamPosition(game.state, anchorPos, Player.me.id, game.board.width, game.board.length);
     }
 
