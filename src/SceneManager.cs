@@ -183,8 +183,7 @@ public class SceneManager : MonoBehaviour
 
     public void ReplayGame()
     {
-        var gameSettings = game.settings;
-        CreateGame(gameSettings);
+        CreateGame(game.settings);
     }
 
     private void Update()
