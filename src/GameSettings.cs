@@ -90,8 +90,8 @@ public class GameSettings : IJSONEncodable, IJSONEntity
             case Game.Mode.INTRO:
             case Game.Mode.FULL:
                 {
-                    boardWidth  = 13;
-                    boardLength = 9;
+                    boardWidth  = Board.DEFAULT_WIDTH;
+                    boardLength = Board.DEFAULT_LENGTH;
 
                     // Setup a standard layout for black holes.
                     neutralBoardEntities.Clear();
