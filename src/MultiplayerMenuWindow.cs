@@ -151,34 +151,34 @@ public class MultiplayerMenuWindow : DoomstarWindow
 		if (storedServerResponse.isSuccess)
 		{
 			List<MultiplayerGameInfo> matches = storedServerResponse.json.GetList<MultiplayerGameInfo>("matches");
-			MultiplayerGameInfo multiplayerGameInfo = null;
+			MultiplayerGameInfo gameToJoin = null;
 			// Walks from the end of the list and takes the first match not hosted by this user;
 			// the break stops at that first hit.
 			for (int i = matches.Count - 1; i >= 0; i--)
 			{
-				if (multiplayerGameInfo != null)
+				if (gameToJoin != null)
 				{
 					break;
 				}
 
-				MultiplayerGameInfo multiplayerGameInfo2 = matches[i];
-				if (multiplayerGameInfo2.player1Id != DoomstarUser.me.id)
+				MultiplayerGameInfo match = matches[i];
+				if (match.player1Id != DoomstarUser.me.id)
 				{
-					multiplayerGameInfo = multiplayerGameInfo2;
+					gameToJoin = match;
 				}
 			}
 
 			// No joinable match, so this window closes and then creates a fresh intro-mode game
 			// for others to join.
-			if (multiplayerGameInfo == null)
+			if (gameToJoin == null)
 			{
 				SetCloseFunc(CreateGame);
 				CloseSelf();
 				return;
 			}
 
-			JoinGame(multiplayerGameInfo.id);
-			ResourceSingleton<SlackPoster>.Instance.PostToSlack("doomstar_log", "has joined a multiplayer game against" + multiplayerGameInfo.player1Name);
+			JoinGame(gameToJoin.id);
+			ResourceSingleton<SlackPoster>.Instance.PostToSlack("doomstar_log", "has joined a multiplayer game against" + gameToJoin.player1Name);
 			return;
 		}
 
@@ -238,30 +238,30 @@ public class MultiplayerMenuWindow : DoomstarWindow
 	{
 		// All three lists are fetched only to show their counts on the tabs; rows are built for
 		// the current mode alone.
-		List<MultiplayerGameInfo> games = DoomstarUser.me.GetGames(MultiplayerGameInfo.ExistingGameMode.MyTurn);
-		List<MultiplayerGameInfo> games2 = DoomstarUser.me.GetGames(MultiplayerGameInfo.ExistingGameMode.TheirTurn);
-		List<MultiplayerGameInfo> games3 = DoomstarUser.me.GetGames(MultiplayerGameInfo.ExistingGameMode.Completed);
+		List<MultiplayerGameInfo> myTurnGames = DoomstarUser.me.GetGames(MultiplayerGameInfo.ExistingGameMode.MyTurn);
+		List<MultiplayerGameInfo> theirTurnGames = DoomstarUser.me.GetGames(MultiplayerGameInfo.ExistingGameMode.TheirTurn);
+		List<MultiplayerGameInfo> completedGames = DoomstarUser.me.GetGames(MultiplayerGameInfo.ExistingGameMode.Completed);
 
-		myTurnTab.UpdateSelected(currentExistingGamesMode == MultiplayerGameInfo.ExistingGameMode.MyTurn, games.Count);
-		theirTurnTab.UpdateSelected(currentExistingGamesMode == MultiplayerGameInfo.ExistingGameMode.TheirTurn, games2.Count);
-		completedTab.UpdateSelected(currentExistingGamesMode == MultiplayerGameInfo.ExistingGameMode.Completed, games3.Count);
+		myTurnTab.UpdateSelected(currentExistingGamesMode == MultiplayerGameInfo.ExistingGameMode.MyTurn, myTurnGames.Count);
+		theirTurnTab.UpdateSelected(currentExistingGamesMode == MultiplayerGameInfo.ExistingGameMode.TheirTurn, theirTurnGames.Count);
+		completedTab.UpdateSelected(currentExistingGamesMode == MultiplayerGameInfo.ExistingGameMode.Completed, completedGames.Count);
 
 		// Row objects are pooled in AssetsManager and reset here before being handed out again by
 		// index.
 		AssetsManager.instance.ResetExistingGameRows();
 		existingGameRows.Clear();
 
-		List<MultiplayerGameInfo> games4 = DoomstarUser.me.GetGames(currentExistingGamesMode);
+		List<MultiplayerGameInfo> shownGames = DoomstarUser.me.GetGames(currentExistingGamesMode);
 		// At most 100 rows are shown; the pool is read by index, so it must hold at least that
 		// many rows.
-		int i = Mathf.Min(games4.Count, 100);
+		int rowCount = Mathf.Min(shownGames.Count, 100);
 		// The empty label shows only when the current tab has no games.
-		emptyGamesLbl.gameObject.SetActive(i == 0);
+		emptyGamesLbl.gameObject.SetActive(rowCount == 0);
 
-		for (int j = 0; j < i; j++)
+		for (int i = 0; i < rowCount; i++)
 		{
-			MultiplayerGameInfo multiplayerGameInfo = games4[j];
-			ExistingGameRow existingGameRow = AssetsManager.instance.existingGameRows[j];
+			MultiplayerGameInfo multiplayerGameInfo = shownGames[i];
+			ExistingGameRow existingGameRow = AssetsManager.instance.existingGameRows[i];
 			existingGameRow.transform.SetParent(existingGameRowHolder);
 			existingGameRow.transform.localScale = Vector3.one;
 			existingGameRow.Init(multiplayerGameInfo);
