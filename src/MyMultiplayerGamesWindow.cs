@@ -53,20 +53,20 @@ public class MyMultiplayerGamesWindow : DoomstarWindow
 	private void DrawExistingGames()
 	{
 		Debug.Log("DrawExistingGames");
-		List<MultiplayerGameInfo> games2 = DoomstarUser.me.GetGames(MultiplayerGameInfo.ExistingGameMode.MyTurn);
+		List<MultiplayerGameInfo> myTurnGames = DoomstarUser.me.GetGames(MultiplayerGameInfo.ExistingGameMode.MyTurn);
 
 		// Reset must come first, since the rows are pooled and reused by index.
 		AssetsManager.instance.ResetExistingGameRows();
 
-		int i = games2.Count;
-		emptyLbl.gameObject.SetActive(i == 0);
+		int count = myTurnGames.Count;
+		emptyLbl.gameObject.SetActive(count == 0);
 
 		// Unlike the menu window there is no 100-row cap, so the pool must hold every my-turn
 		// game.
-		for (int j = 0; j < i; j++)
+		for (int i = 0; i < count; i++)
 		{
-			MultiplayerGameInfo multiplayerGameInfo = games2[j];
-			ExistingGameRow existingGameRow = AssetsManager.instance.existingGameRows[j];
+			MultiplayerGameInfo multiplayerGameInfo = myTurnGames[i];
+			ExistingGameRow existingGameRow = AssetsManager.instance.existingGameRows[i];
 			existingGameRow.transform.SetParent(existingGameRowHolder);
 			existingGameRow.transform.localScale = Vector3.one;
 			existingGameRow.Init(multiplayerGameInfo);
