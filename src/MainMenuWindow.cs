@@ -40,7 +40,7 @@ public class MainMenuWindow : DoomstarWindow
         DoomstarUser.onMultiplayerMatchesUpdated += Me_onMultiplayerMatchesUpdated;
     }
 
-    private void Me_onMultiplayerMatchesUpdated(System.Collections.Generic.List<MultiplayerGameInfo> arg1, System.Collections.Generic.List<MultiplayerGameInfo> arg2)
+    private void Me_onMultiplayerMatchesUpdated(System.Collections.Generic.List<MultiplayerGameInfo> matches, System.Collections.Generic.List<MultiplayerGameInfo> updatedGames)
     {
         RefreshMultiplayerGames();
     }
