@@ -258,8 +258,8 @@ public class CreatePrivateGameWindow : DoomstarWindow
             type = Game.Type.MULTIPLAYER,
             mode = currentMode,
             multiplayerAccessType = Game.MultiplayerAccessType.PRIVATE,
-            boardWidth = 13,
-            boardLength = 9,
+            boardWidth = Board.DEFAULT_WIDTH,
+            boardLength = Board.DEFAULT_LENGTH,
         };
 
         // Custom ships.
