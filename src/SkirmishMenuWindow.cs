@@ -166,7 +166,7 @@ public class SkirmishMenuWindow : DoomstarWindow
         // yet.
         selectedCharacter = (AI.Character)PlayerPrefs.GetInt("skirmishLastCharacter", (int) DoomstarUser.me.GetCurrentCharacter());
         // The default stored value 1 is cast straight to Game.Mode.
-        selectedMode = (Game.Mode)PlayerPrefs.GetInt("skirmishLastMode", 1);
+        selectedMode = (Game.Mode)PlayerPrefs.GetInt("skirmishLastMode", (int)Game.Mode.INTRO);
         // RefreshCharacter runs after Redraw because DrawCharacters alone does not set the labels
         // or lock state.
         Redraw();
