@@ -10,7 +10,7 @@ public class MultiplayerJoinGameWindow : DoomstarWindow
     /// <summary>
     /// Starts in intro mode.
     /// </summary>
-    Game.Mode currentType = Game.Mode.INTRO;
+    Game.Mode currentMode = Game.Mode.INTRO;
 
     protected override void Enable()
     {
