@@ -165,7 +165,7 @@ public class SkirmishMenuWindow : DoomstarWindow
         // Falls back to the player's current campaign character when no skirmish has been played
         // yet.
         selectedCharacter = (AI.Character)PlayerPrefs.GetInt("skirmishLastCharacter", (int) DoomstarUser.me.GetCurrentCharacter());
-        // The default stored value 1 is cast straight to Game.Mode.
+        // The stored value, intro mode by default, is cast straight to Game.Mode.
         selectedMode = (Game.Mode)PlayerPrefs.GetInt("skirmishLastMode", (int)Game.Mode.INTRO);
         // RefreshCharacter runs after Redraw because DrawCharacters alone does not set the labels
         // or lock state.
