@@ -1035,7 +1035,7 @@ public class Game : IJSONEncodable, IJSONEntity
 
         if (activatedSearcherBoardEntity != null)
         {
-            // The reveal stores the target's UId in boardEntity2UId; ProcessTurnAction looks it up
+            // The reveal stores the target's UId in targetBoardEntityUId; ProcessTurnAction looks it up
             // with GetEntityByUId.
             if (currentTurn == null || currentTurn.actions.Count == 0)
             {
@@ -1043,7 +1043,7 @@ public class Game : IJSONEncodable, IJSONEntity
                 {
                     type = TurnAction.Type.REVEAL_ENTITY,
                     boardEntityId = activatedSearcherBoardEntity.id,
-                    boardEntity2UId = targetBoardEntity.GetUId()
+                    targetBoardEntityUId = targetBoardEntity.GetUId()
                 };
                 SubmitTurnAction();
             }
@@ -1649,7 +1649,7 @@ public class Game : IJSONEncodable, IJSONEntity
                     GameRender.instance.GetBoardEntityRenderByEntity(actingBoardEntity).UpdateVisibility();
                 }
 
-                var targetBoardEntity = board.GetEntityByUId(turnAction.boardEntity2UId);
+                var targetBoardEntity = board.GetEntityByUId(turnAction.targetBoardEntityUId);
                 if (targetBoardEntity != null)
                 {
                     targetBoardEntity.Reveal();

@@ -25,7 +25,7 @@ public class TurnAction : IJSONEncodable, IJSONEntity
 	//only required fields for turnaction to be active
 	public Type type;
 	public int boardEntityId;
-    public int boardEntity2UId;
+    public int targetBoardEntityUId;
 
 	public List<TurnActionMove> subMoves = new List<TurnActionMove>();
 
@@ -52,7 +52,7 @@ public class TurnAction : IJSONEncodable, IJSONEntity
                     {
                         type = type,
                         boardEntityId = boardEntityId,
-                        boardEntity2UId=boardEntity2UId,
+                        targetBoardEntityUId=targetBoardEntityUId,
                         startPosition = startPosition,
                         targetPosition = targetPosition,
                         subMoves = new List<TurnActionMove>(subMoves),
@@ -77,7 +77,7 @@ public class TurnAction : IJSONEncodable, IJSONEntity
 
 
     /// <summary>
-    /// Only type, entity id, positions and sub-moves round-trip; boardEntity2UId, boardEntity and
+    /// Only type, entity id, positions and sub-moves round-trip; targetBoardEntityUId, boardEntity and
     /// aiWeight keep whatever the object already held.
     /// </summary>
     public virtual void PopulateFromJSON(JSONWrapper json)
