@@ -387,18 +387,18 @@ public class BoardEntity : IJSONEncodable, IJSONEntity
 			return ent.IsMinefield ();
 		}).Count > 0) {
 			if (Game.instance.currentTurn != null) {
-				var trioTurnActions = Game.instance.currentTurn.actions.FindAll ((TurnAction ent) => {
-					return ent.boardEntityId == this.id;
+				var entityTurnActions = Game.instance.currentTurn.actions.FindAll ((TurnAction action) => {
+					return action.boardEntityId == this.id;
 				});
 
-				if (trioTurnActions.Count > 0) {
-					var trioTurn = turnAction == null ? trioTurnActions [trioTurnActions.Count - 1] : turnAction;
+				if (entityTurnActions.Count > 0) {
+					var latestTurnAction = turnAction == null ? entityTurnActions [entityTurnActions.Count - 1] : turnAction;
 					BoardPosition prevPos = null;
 
-					if (trioTurn.subMoves.Count > 1) {        
-						prevPos = trioTurn.subMoves [trioTurn.subMoves.Count - 2].endPosition;
+					if (latestTurnAction.subMoves.Count > 1) {        
+						prevPos = latestTurnAction.subMoves [latestTurnAction.subMoves.Count - 2].endPosition;
 					} else {
-						prevPos = trioTurn.startPosition;
+						prevPos = latestTurnAction.startPosition;
 					}
 
 					// The step direction is taken from the last leg of this entity's latest action
@@ -435,15 +435,15 @@ public class BoardEntity : IJSONEncodable, IJSONEntity
 			}
 		} else if (this.IsFighter() && Game.instance.board.GetBoardEntitiesByPositionAndPlayer(fromPosition, this.owner).Count == 2) {
             //can only retreat
-            var trioTurnActions = Game.instance.currentTurn.actions.FindAll(ent => ent.boardEntityId == this.id);
-            if (trioTurnActions.Count > 0){
-                var trioTurn = trioTurnActions [trioTurnActions.Count - 1];
+            var entityTurnActions = Game.instance.currentTurn.actions.FindAll(action => action.boardEntityId == this.id);
+            if (entityTurnActions.Count > 0){
+                var latestTurnAction = entityTurnActions [entityTurnActions.Count - 1];
                 BoardPosition prevPos = null;
                 
-                if (trioTurn.subMoves.Count > 1)         
-                    prevPos = trioTurn.subMoves[trioTurn.subMoves.Count-2].endPosition;
+                if (latestTurnAction.subMoves.Count > 1)         
+                    prevPos = latestTurnAction.subMoves[latestTurnAction.subMoves.Count-2].endPosition;
                 else
-                    prevPos = trioTurn.startPosition;
+                    prevPos = latestTurnAction.startPosition;
                 
                 var dir = (fromPosition - prevPos).ToDirection ();
                 
