@@ -308,22 +308,22 @@ public class BoardEntity : IJSONEncodable, IJSONEntity
 		var turnActionMoves = GetPossibleActionMoves(ignoreOwnFighters);
 		for (int i = 0, n = turnActionMoves.Count; i < n; i++)
 		{
-			var endPosition = turnActionMoves[i];
+			var actionMove = turnActionMoves[i];
 			
 			var mainTurnAction = new TurnAction()
 			{
 				type = TurnAction.Type.MOVE,
 				startPosition = this.position,
 				boardEntity = this,
-				targetPosition = endPosition.endPosition,
-				subMoves = new List<TurnActionMove>() {endPosition}
+				targetPosition = actionMove.endPosition,
+				subMoves = new List<TurnActionMove>() {actionMove}
 			};
 			turnActions.Add(mainTurnAction);
 
 			var blackHolesUsed = new HashSet<BoardEntity>();
-			var subMoves = new List<TurnAction>();
-			GetSubsequentBlackHoleMoves(subMoves, mainTurnAction, endPosition.endPosition, blackHolesUsed);
-			turnActions.AddRange(subMoves);
+			var extraTurnActions = new List<TurnAction>();
+			GetSubsequentBlackHoleMoves(extraTurnActions, mainTurnAction, actionMove.endPosition, blackHolesUsed);
+			turnActions.AddRange(extraTurnActions);
 		}
 
 		return turnActions;
@@ -352,9 +352,9 @@ public class BoardEntity : IJSONEncodable, IJSONEntity
 					for (int j = 0, n2 = slingshotPositions.Count; j < n2; j++)
 					{
 						var slingshotPosition = slingshotPositions[j];
-						var newSubMove = mainTurnAction.Clone ();
-						extraTurnActions.Add (newSubMove);
-						newSubMove.subMoves.Add (
+						var newTurnAction = mainTurnAction.Clone ();
+						extraTurnActions.Add (newTurnAction);
+						newTurnAction.subMoves.Add (
 							new TurnActionMove () {
 								endPosition = slingshotPosition,
 								blackHoleUId = entity.GetUId ()
@@ -365,7 +365,7 @@ public class BoardEntity : IJSONEncodable, IJSONEntity
 						// move, so a hole used in one branch is also skipped in its sibling
 						// branches.
 						blackHolesUsed.Add (entity);
-						GetSubsequentBlackHoleMoves (extraTurnActions, newSubMove, slingshotPosition, blackHolesUsed);
+						GetSubsequentBlackHoleMoves (extraTurnActions, newTurnAction, slingshotPosition, blackHolesUsed);
 					}
 				}
 			}
