@@ -903,7 +903,7 @@ public class Scenario
     /// </summary>
     public static List<Scenario> GetScenariosByCharacter(AI.Character character)
     {
-        var scenarios = new List<Scenario>();
+        var characterScenarios = new List<Scenario>();
         // length here is a local loop bound that shadows nothing outside this method; the count is
         // read once because the list is not changed during the loop.
         for (int i = 0, length = Scenario.scenarios.Count; i < length; i++)
@@ -912,10 +912,10 @@ public class Scenario
 
             if (scenario.gameSettings.ai.character == character)
             {
-                scenarios.Add(scenario);
+                characterScenarios.Add(scenario);
             }
         }
-        return scenarios;
+        return characterScenarios;
     }
 
     /// <summary>
