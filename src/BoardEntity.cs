@@ -711,9 +711,7 @@ public class BoardEntity : IJSONEncodable, IJSONEntity
 					return AI_MINEFIELD_POWER;
 				}
 			} else {
-				int power = GetPower (powerType);
-				
-				return power;
+				return GetPower (powerType);
 			}
 		}
 	}

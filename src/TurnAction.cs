@@ -48,7 +48,7 @@ public class TurnAction : IJSONEncodable, IJSONEntity
     /// </summary>
     public TurnAction Clone()
     {//note: this is a shallow clone - it copy the lists, not their content
-        TurnAction newAction = new TurnAction
+        return new TurnAction
                     {
                         type = type,
                         boardEntityId = boardEntityId,
@@ -58,7 +58,6 @@ public class TurnAction : IJSONEncodable, IJSONEntity
                         subMoves = new List<TurnActionMove>(subMoves),
                         boardEntity = boardEntity
                     };
-        return newAction;
     }
 	#endregion
 
