@@ -58,9 +58,8 @@ public class BoardTile : IJSONEncodable, IJSONEntity
     {
         JSONWrapper json = new JSONWrapper();
 
-        // The cast picks the IJSONEncodable overload of Put so the position is nested as its own
-        // JSON.
-        json.Put("p", (IJSONEncodable)position);
+        // The IJSONEncodable overload of Put nests the position as its own JSON.
+        json.Put("p", position);
 
         return json.ConvertToJSON();
     }
