@@ -240,7 +240,7 @@ public class Scenario
                     // DANIEL_C use 0, 1, 2 and 3, one for the final mission of each opponent.
                     type = Trigger.Type.WIN,
                     resultType = Trigger.ResultType.RECORD_ACHIEVEMENT,
-                    int1 = 0
+                    int1 = (int)AchievementID.ADMIRAL_D
                 }
             }
         });
@@ -365,7 +365,7 @@ public class Scenario
                     // Achievement index 1, recorded on winning the last Alien mission.
                     type = Trigger.Type.WIN,
                     resultType = Trigger.ResultType.RECORD_ACHIEVEMENT,
-                    int1 = 1
+                    int1 = (int)AchievementID.ALIEN_B
                 }
             }
         });
@@ -517,7 +517,7 @@ public class Scenario
                     // Achievement index 2, recorded on winning the last Captain Londi mission.
                     type = Trigger.Type.WIN,
                     resultType = Trigger.ResultType.RECORD_ACHIEVEMENT,
-                    int1 = 2
+                    int1 = (int)AchievementID.CAPTAIN_LONDI_B
                 }
             }
         });
@@ -673,7 +673,7 @@ public class Scenario
                     // Achievement index 3, recorded on winning the last Daniel mission.
                     type = Trigger.Type.WIN,
                     resultType = Trigger.ResultType.RECORD_ACHIEVEMENT,
-                    int1 = 3
+                    int1 = (int)AchievementID.DANIEL_C
                 }
             }
         });
