@@ -55,7 +55,7 @@ public class GamePausedWindow : DoomstarWindow
     /// <summary>
     /// Both match lists are ignored; the badge is rebuilt from the current user's list.
     /// </summary>
-    private void Me_onMultiplayerMatchesUpdated(System.Collections.Generic.List<MultiplayerGameInfo> arg1, System.Collections.Generic.List<MultiplayerGameInfo> arg2)
+    private void Me_onMultiplayerMatchesUpdated(System.Collections.Generic.List<MultiplayerGameInfo> matches, System.Collections.Generic.List<MultiplayerGameInfo> updatedGames)
     {
         RefreshMultiplayerGames();
     }

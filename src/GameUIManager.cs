@@ -159,7 +159,7 @@ public class GameUIManager : MonoBehaviour {
 		});
 	}
 
-	private void Me_onMultiplayerMatchesUpdated(List<MultiplayerGameInfo> arg1, List<MultiplayerGameInfo> arg2) {
+	private void Me_onMultiplayerMatchesUpdated(List<MultiplayerGameInfo> matches, List<MultiplayerGameInfo> updatedGames) {
 	}
 
 	public void Init(Game game) {
